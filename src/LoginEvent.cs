@@ -1,0 +1,7 @@
+/// <summary>
+/// Login模块事件
+/// </summary>
+public class LoginEvent
+{
+
+}
