@@ -174,7 +174,7 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
     /// <summary>
     /// 加载界面资源
     /// </summary>
-    public virtual void LoadView(bool isInBackground)
+    public virtual void LoadView(bool isInBackground = true)
     {
         // A load is already in flight or done: only record whether the caller wants it shown, and
         // never start a second load.

@@ -34,6 +34,7 @@ public class FightModel : BaseModel<FightModel> {
 	/// 发送退出战斗
 	/// </summary>
 	public void ReqLeaveFight() {
+		Com.Net.MsgAction.Send_QuitGame();
 	}
 
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Com.Data;
 using Com.Net;
 using Com.Core;
-using Com.VO;
 
 /// <summary>
 /// In-match HUD. Rank data that arrives before Init is stored and then drawn in

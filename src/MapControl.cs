@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.VO;
 using Com.Data;
 using Com.Net;
 

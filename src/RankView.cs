@@ -1,6 +1,5 @@
 using UnityEngine;
 using Com.Data;
-using Com.Game.Cmd;
 using Com.Net;
 
 public class RankView :BaseView<RankView>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Studio;
 
 /// <summary>
 /// 特效1：点击的时候，屏幕会有一个提示的效果图

@@ -6,7 +6,6 @@ using Com.SDK;
 using LitJson;
 using Com.Net;
 using Fastbuild.Res;
-using fastjson;
 using Object = UnityEngine.Object;
 
 /// <summary>

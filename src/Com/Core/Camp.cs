@@ -7,6 +7,6 @@ namespace Com.Core
 		/// </summary>
 		Melee,
 		Red,
-		Blue
+		Blue, NULL
 	}
 }

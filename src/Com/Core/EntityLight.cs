@@ -1,4 +1,5 @@
 using Com.Core;
+using Com.Data;
 using UnityEngine;
 using System.Collections.Generic;
 using System;

@@ -414,8 +414,8 @@ namespace Com.Core
 
                 // Visibility and protection are bit flags in the state word and are recalculated
                 // on each assignment.
-                _isInVisible = (MathUtils.BitTest(_state, (int)StateType.InVisible) == 1);
-                _isProtect = (MathUtils.BitTest(_state, (int)StateType.Protect) == 1);
+                _isInVisible = (MathUtils.BitTest(_state, (int)STATUSTYPE.STATUS_INVISIBLE) == 1);
+                _isProtect = (MathUtils.BitTest(_state, (int)STATUSTYPE.STATUS_PROTECT) == 1);
             }
         }
 

@@ -1,5 +1,4 @@
 using Com.Data;
-using Com.Game.Module;
 
 namespace Com.Data{
 	/// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Com.Data;
-using Com.Game.Module;
 
 namespace Com.Data{
 	/// <summary>

@@ -16,7 +16,7 @@ namespace Com.Net
 
             switch (ucType)
             {
-                case (int)MSG_DATUM_TYPE.DATUM_TIME:
+                case (int)DATAARRAYTYPE.DATAARRAYTYPE_GAME_INFO:
                     // The time value is read only when the count says one is present.
                     if (ucCount >= 1)
                     {

@@ -15,7 +15,7 @@ namespace Com.Net
 
             switch(ucType)
             {
-                case (int)MSG_DATUM_TYPE.SGT_FULL://己方属性                   
+                case (int)GAMEORDERTYPE.GAMEORDER_MYORDER://己方属性                   
                     // Own-rank data is skipped when the count is zero.
                     if (ucCount < 1)
                         return;
@@ -23,15 +23,15 @@ namespace Com.Net
                     MainView.Instance.UpdateRankData_my(stream);
                     
                     break;
-                case (int)MSG_DATUM_TYPE.SGT_LIST://第一次下发
+                case (int)GAMEORDERTYPE.GAMEORDER_LIST://第一次下发
                     // The list replaces the ranking; append and change update it, each reading
                     // ucCount records from the stream.
                     MainView.Instance.UpdateRankData_list(ucCount,stream);
                     break;
-                case (int)MSG_DATUM_TYPE.SGT_APPEND://新增玩家
+                case (int)GAMEORDERTYPE.GAMEORDER_APPEND://新增玩家
                     MainView.Instance.UpdateRankData_append(ucCount, stream);
                     break;
-                case (int)MSG_DATUM_TYPE.SGT_CHANGE://变更玩家
+                case (int)GAMEORDERTYPE.GAMEORDER_CHANGE://变更玩家
                     MainView.Instance.UpdateRankData_change(ucCount, stream);
                     break;
             }

@@ -30,8 +30,8 @@ namespace Com.Net
                 monster.id = ucID;
                 monster.usPosX = usX;
                 monster.usPosY = usY;
-                monster.ucTypeType = (byte)ENTITY_TYPE.ENTITY_MONSTER;
-                // Food points use a fixed weight of 100 and the monster entity type.
+                monster.ucTypeType = (byte)Com.Core.EntityType.Light;
+                // Food points use a fixed weight of 100 and the light entity type.
                 monster.weight = 100;
                 SceneManager.Instance.EntityAdd(monster);
             }

@@ -1,7 +1,5 @@
 using System;
 using Com.Data;
-using Com.Game;
-using Com.Game.Cmd;
 using Com.Net;
 using UnityEngine;
 

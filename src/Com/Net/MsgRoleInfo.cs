@@ -1,0 +1,28 @@
+using System.IO;
+
+namespace Com.Net
+{
+    class MsgRoleInfo
+    {
+        /// <summary>
+        /// Role data (1112), the answer to the game connect: the login is ready. A start clicked
+        /// while connecting goes on now; otherwise the waiting view closes.
+        /// </summary>
+        public static void Get_MsgRole(INetData data)
+        {
+            MemoryStream stream = data.GetMemoryStream();
+            uint idRole = NetUtils.ReadUInt(stream);
+            string name = NetUtils.ReadString(stream, NetUtils.MAX_NAMESIZE);
+
+            LoginView.Instance.UpdateUserName(name);
+            if (LoginModel.Instance.WaitingLogin)
+            {
+                LoginView.Instance.QuickLogin();
+            }
+            else
+            {
+                WaitingView.Instance.CloseView();
+            }
+        }
+    }
+}
