@@ -1,0 +1,67 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Com.Core.Loader;
+using Com.Data;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // The config tables and the timers that every job rests on, run in this process.
+    public class BuildTests
+    {
+        class Runner : MonoBehaviour { }
+
+        [Fact]
+        public void ConfigTablesLoadFromTheBundleFolder()
+        {
+            var loader = new AssetBundleLoader(FileUtils.GetAssetBundlePath("cfgdata.assetbundle"), "cfgdata.assetbundle", null, null, false, DownLoadState.Init);
+            var runner = new GameObject("runner").AddComponent<Runner>();
+            runner.StartCoroutine(loader.LoadAssetBundle());
+            for (int i = 0; i < 100 && loader.state != DownLoadState.Loaded; i++)
+            {
+                StandIn.Frame();
+            }
+            Assert.Equal(DownLoadState.Loaded, loader.state);
+
+            TDataController.Instance.assetbundle = loader.assetBundle;
+            Assert.True(World.cfg.netTryConnectTime > 0);
+            Assert.False(string.IsNullOrEmpty(World.cfg.qqUrl));
+
+            TMap map = TMap.GetData(110001);
+            Assert.True(map.maxMapX > map.minMapX);
+            Assert.Null(TMap.GetData(1));
+            Assert.Equal("太棒了，进入前三！", TLanguage.GetContent(220002));
+            Assert.NotNull(TCheatTool.CheckIsCheatTool("x.com.bamenshenqi.y"));
+            Assert.Null(TCheatTool.CheckIsCheatTool("com.android.phone"));
+        }
+
+        [Fact]
+        public void TimersFireRepeatAndCancel()
+        {
+            var fired = new List<string>();
+            uint once = TimerHeap.AddTimer(30, 0, () => fired.Add("once"));
+            uint repeat = TimerHeap.AddTimer(10, 20, () => fired.Add("repeat"));
+            uint cancelled = TimerHeap.AddTimer(10, 0, () => fired.Add("cancelled"));
+            TimerHeap.DelTimer(cancelled);
+            var clock = Stopwatch.StartNew();
+            while (clock.ElapsedMilliseconds < 120)
+            {
+                TimerHeap.Tick();
+            }
+            TimerHeap.DelTimer(repeat);
+            int repeats = fired.FindAll(f => f == "repeat").Count;
+            TimerHeap.Tick();
+            System.Threading.Thread.Sleep(50);
+            TimerHeap.Tick();
+
+            Assert.Single(fired, "once");
+            Assert.DoesNotContain("cancelled", fired);
+            Assert.InRange(repeats, 4, 6);
+            Assert.Equal(repeats, fired.FindAll(f => f == "repeat").Count);
+        }
+    }
+}

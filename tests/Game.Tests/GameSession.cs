@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One game as a player starts it: the stand-in server in this process on free loopback ports,
+    /// the host (README's start) as a child process with a fresh persistent folder, driven by
+    /// console lines and read from its output.
+    /// </summary>
+    public sealed class GameSession : IDisposable
+    {
+        public readonly GameServer.Server Server;
+        public readonly string Persistent;
+        readonly Process process;
+        readonly List<string> lines = new List<string>();
+        int cursor;
+        readonly bool ownsServer, ownsPersistent;
+
+        public GameSession(int runMode = 0, string platform = "WindowsEditor", string persistent = null, GameServer.Server server = null)
+        {
+            Server = server;
+            if (Server == null)
+            {
+                Server = new GameServer.Server();
+                Server.Start();
+                ownsServer = true;
+            }
+            ownsPersistent = persistent == null;
+            Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "ballgame-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Persistent);
+            string host = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host.Program).Assembly.CodeBase).LocalPath), "host.exe");
+            var info = new ProcessStartInfo("mono", "--debug \"" + host + "\" " + runMode)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                StandardOutputEncoding = new UTF8Encoding(false),
+                WorkingDirectory = Path.GetDirectoryName(host),
+            };
+            info.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:" + Server.HttpPort;
+            info.EnvironmentVariables["UNITY_PERSISTENT_PATH"] = Persistent;
+            info.EnvironmentVariables["UNITY_PLATFORM"] = platform;
+            process = Process.Start(info);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add("stderr: " + e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+        }
+
+        public void Send(string command)
+        {
+            try
+            {
+                process.StandardInput.WriteLine(command);
+                process.StandardInput.Flush();
+            }
+            catch (IOException)
+            {
+                throw new Xunit.Sdk.XunitException("the game has ended; output:\n" + Tail());
+            }
+        }
+
+        public string Output
+        {
+            get { lock (lines) return string.Join("\n", lines); }
+        }
+
+        /// <summary>Waits for the next output line (after the last one waited for) that contains text.</summary>
+        public string WaitFor(string text, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds)
+            {
+                lock (lines)
+                {
+                    for (int i = cursor; i < lines.Count; i++)
+                    {
+                        if (lines[i].Contains(text))
+                        {
+                            cursor = i + 1;
+                            return lines[i];
+                        }
+                    }
+                }
+                Thread.Sleep(20);
+            }
+            throw new Xunit.Sdk.XunitException("no line with \"" + text + "\" within " + seconds + " s; output:\n" + Tail());
+        }
+
+        /// <summary>The active UI tree that the console's `show` prints.</summary>
+        public string Show()
+        {
+            Send("show");
+            Send("wait 0.01");
+            WaitFor("> show");
+            int start = cursor;
+            WaitFor("> wait 0.01");
+            lock (lines)
+            {
+                return string.Join("\n", lines.Skip(start).Take(cursor - 1 - start)
+                    .Where(l => !l.StartsWith("[") && !l.TrimStart().StartsWith("at ")));
+            }
+        }
+
+        /// <summary>Polls `show` until the UI holds text.</summary>
+        public string ShowUntil(string text, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            string ui = "";
+            while (clock.Elapsed.TotalSeconds < seconds)
+            {
+                ui = Show();
+                if (ui.Contains(text)) return ui;
+                Send("wait 0.2");
+            }
+            throw new Xunit.Sdk.XunitException("UI never showed \"" + text + "\"; last UI:\n" + ui + "\noutput:\n" + Tail());
+        }
+
+        /// <summary>Boots to the login view, with its server list loaded.</summary>
+        public string Login()
+        {
+            return ShowUntil("btnServerList", 40);
+        }
+
+        string Tail()
+        {
+            lock (lines) return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - 80)));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Send("quit");
+                if (!process.WaitForExit(5000)) process.Kill();
+            }
+            catch (Exception) { }
+            if (ownsServer) Server.Stop();
+            if (ownsPersistent) try { Directory.Delete(Persistent, true); } catch (IOException) { }
+        }
+    }
+}
