@@ -34,11 +34,12 @@ namespace Host
                         StandIn.SetMouse(float.Parse(a[1], Inv), float.Parse(a[2], Inv));
                         if (a.Length > 3) StandIn.SetMouseButton(0, a[3] == "down");
                         break;
-                    default:
+                    case "click": case "press": case "release": case "type": case "toggle": case "slide": case "send":
                         var go = a.Length > 1 ? Find(a[1]) : null;
                         if (go == null) { Out.WriteLine(a.Length > 1 ? "! no active object " + a[1] : "! usage: " + a[0] + " NAME ..."); break; }
                         Act(go, a, line);
                         break;
+                    default: Out.WriteLine("! unknown command " + a[0]); break;
                 }
             }
             catch (Exception e) { Out.WriteLine("! " + a[0] + ": " + (e.InnerException ?? e).Message); }
@@ -52,19 +53,21 @@ namespace Host
                 case "click": go.SendMessage("OnClick"); break;
                 case "press": go.SendMessage("OnPress", true); break;
                 case "release": go.SendMessage("OnPress", false); break;
-                case "type": go.GetComponent<UIInput>().value = Rest(line, 2); break;
-                case "toggle": var t = go.GetComponent<UIToggle>(); t.value = !t.value; break;
+                case "type": Need<UIInput>(go).value = Rest(line, 2); break;
+                case "toggle": var t = Need<UIToggle>(go); t.value = !t.value; break;
                 case "slide":
-                    var s = go.GetComponent<UISlider>();
+                    var s = Need<UISlider>(go);
                     s.value = float.Parse(a[2], Inv);
                     s.onDragFinished?.Invoke();
                     break;
                 case "send":
                     go.SendMessage(a[2], Rest(line, 3)); // as UnitySendMessage: always a string, "" when none
                     break;
-                default: Out.WriteLine("! unknown command " + a[0]); break;
             }
         }
+
+        static T Need<T>(GameObject go) where T : Component =>
+            go.GetComponent<T>() ?? throw new Exception(go.name + " has no " + typeof(T).Name);
 
         /// <summary>The line after its first n words, as typed.</summary>
         static string Rest(string line, int n)
@@ -124,10 +127,16 @@ namespace Host
             if (sl != null) sb.Append(" value=").Append(sl.value.ToString("0.##", Inv));
             var i = g.GetComponent<UIInput>();
             if (i != null) sb.Append(" input=\"").Append(Esc(i.value)).Append('"');
+            var w = g.GetComponent<UIWidget>();
+            if (w != null && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
+            Vector3 sc = t.localScale, at = t.localPosition; // a scaled widget: its scale and place
+            if (sc != Vector3.one) sb.Append(" scale=").Append(sc.x == sc.y && sc.y == sc.z ? F(sc.x) : F(sc.x) + "," + F(sc.y) + "," + F(sc.z))
+                .Append(" at ").Append(F(at.x)).Append(',').Append(F(at.y));
             Out.WriteLine(sb.ToString());
             for (int c = 0; c < t.childCount; c++) Show(t.GetChild(c), depth + 1);
         }
 
         static string Esc(string s) => (s ?? "").Replace("\n", "\\n");
+        static string F(float v) => v.ToString("0.##", Inv);
     }
 }
