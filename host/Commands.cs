@@ -28,6 +28,7 @@ namespace Host
                 {
                     case "quit": return false;
                     case "wait": StandIn.RunFor(float.Parse(a[1], Inv)); break;
+                    case "suspend": StandIn.Suspend(float.Parse(a[1], Inv)); break;
                     case "show": Show(); break;
                     case "key": StandIn.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true), a[2] == "down"); break;
                     case "mouse":
@@ -108,6 +109,21 @@ namespace Host
         public static void Show()
         {
             foreach (var u in UiRoots()) Show(u, 0);
+            ShowWorld();
+        }
+
+        /// <summary>Then the game world (the scene's other active root objects: balls, thorns, lights): each one with a
+        /// name board as `world NAME "board text"`, the rest counted by kind (digits as #), e.g. `world light__Light_# x200`.</summary>
+        static void ShowWorld()
+        {
+            var kinds = new List<string>();
+            foreach (var r in StandIn.RootObjects.Where(r => r.activeInHierarchy && !Active(r.transform).Any(g => g.name == "uiroot")))
+            {
+                var board = r.GetComponentsInChildren<TextMesh>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
+                if (board != null) Out.WriteLine("world " + r.name + " \"" + Esc(board) + "\"");
+                else kinds.Add(Regex.Replace(r.name, "[0-9]+", "#"));
+            }
+            foreach (var k in kinds.GroupBy(k => k)) Out.WriteLine("world " + k.Key + " x" + k.Count());
         }
 
         static void Show(Transform t, int depth)

@@ -11,6 +11,9 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            // World.isDebug is the developer's switch for the game's debug overlay (MainView's Debug panel: camera
+            // centre, own balls, lights and spores live/pooled); no code turns it on, GAME_DEBUG=1 does here.
+            World.isDebug = Environment.GetEnvironmentVariable("GAME_DEBUG") == "1";
             Scene.Build(args.Length > 0 ? int.Parse(args[0]) : 0);
             var lines = new BlockingCollection<string>();
             new Thread(() =>

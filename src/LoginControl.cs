@@ -101,6 +101,7 @@ public class LoginControl : BaseControl<LoginControl>{
                 // reach zero and show the failure dialog.
                 TimerHeap.DelTimer(tryConnectTimerId);
                 World.isReconnect = true;
+                isStepTwoReConnect = false;
                 // The 30 ms delay defers the view changes to a later timer tick instead of running
                 // them inside the network callback.
                 TimerHeap.AddTimer(30, 0, () =>

@@ -246,6 +246,8 @@ public class MainView : BaseView<MainView>
 	{
 		base.HanderAfterOpenView();
 		UpdateRankList(my, data);
+		UpdateBtnsAlpha();
+		UpdateBtnsPos();
 	}
 
 	public override void Update()

@@ -23,7 +23,7 @@ namespace GameServer
             server.Output = line => { lock (Console.Out) Console.WriteLine(line); };
             server.Start();
             Console.WriteLine("http " + server.HttpPort + " account " + server.AccountPort + " game " + server.GamePort + " udp " + server.UdpPort);
-            Console.WriteLine("commands: notice TEXT | kill | gameover RANK | drop | listfail [http] | listok | quit");
+            Console.WriteLine("commands: notice TEXT | kill | gameover RANK | drop [SECONDS] | ticks off|on | lag MS | listfail [http] | listok | liststate ID STATE | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {

@@ -18,7 +18,7 @@ namespace GameServer
         public const float MapSize = 30f;          // the map spans 0..MapSize on x and y (units)
         public const int GameSeconds = 300;
         const uint StartWeight = 1000, MinSplitWeight = 1000, SporeWeight = 200, LightWeight = 100;
-        const uint BallLook = 140001, SporeCfg = 150001;
+        const uint BallLook = 140001, SporeCfg = 151001;   // the spore row of TLight (url "spore"); 15000x are light rows
         const int LightCount = 200, ThornCount = 6, MaxBalls = 16;
         static readonly string[] BotNames = { "大白", "小黑", "阿强", "球球" };
 
@@ -33,11 +33,15 @@ namespace GameServer
         readonly List<string> received = new List<string>();
         readonly List<Session> sessions = new List<Session>();
         readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
-        readonly TcpListener http, account, game;
+        readonly TcpListener http;
+        TcpListener account, game;                // new ones on the same ports after a `drop SECONDS`
         readonly UdpClient udp;
         readonly Random rnd = new Random();
         volatile bool running;
         string listFail;                          // null = list ok, "code" = code 0, "http" = HTTP 503
+        readonly int[] listStates = { 0, 1, 2 };  // state of list entry 1..3 (operator `liststate ID STATE`)
+        bool ticksOff;                            // operator `ticks off`: heartbeats go unanswered
+        volatile int lag;                         // operator `lag MS`: each received message waits that long first
         uint nextId = 100000, nextAccount = 10000;
         int nextSock = 1;
         string todayName = "", storyName = "";
@@ -81,6 +85,7 @@ namespace GameServer
         static TcpListener Listen(int port)
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, port);
+            l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true); // the port again after a `drop SECONDS`
             l.Start();
             return l;
         }
@@ -133,7 +138,7 @@ namespace GameServer
 
         // ---------------------------------------------------------------- operator commands
 
-        /// <summary>notice TEXT | kill | gameover RANK | drop | listfail [http] | listok. Returns what it did.</summary>
+        /// <summary>notice TEXT | kill | gameover RANK | drop [SECONDS] | ticks off|on | lag MS | listfail [http] | listok | liststate ID STATE. Returns what it did.</summary>
         public string Command(string line)
         {
             string[] p = line.Trim().Split(new[] { ' ' }, 2);
@@ -160,15 +165,41 @@ namespace GameServer
                         foreach (Session s in playing) GameOver(s, rank);
                         return "game over sent to " + playing.Count;
                     case "drop":
-                        int n = sessions.Count;
+                        int n = sessions.Count, down;
                         foreach (Session s in sessions.ToList()) Close(s);
-                        return "dropped " + n;
+                        if (!int.TryParse(arg, out down) || down <= 0 || !running) return "dropped " + n;
+                        account.Stop(); game.Stop();   // down: connects are refused until it listens again
+                        Run(() =>
+                        {
+                            Thread.Sleep(down * 1000);
+                            if (!running) return;
+                            account = Listen(AccountPort); game = Listen(GamePort);
+                            Run(() => AcceptLoop(account, "acct"));
+                            Run(() => AcceptLoop(game, "game"));
+                            Say("listening again");
+                        });
+                        return "dropped " + n + ", down for " + down + " s";
+                    case "ticks":
+                        ticksOff = arg == "off";
+                        return "heartbeats " + (ticksOff ? "unanswered" : "answered");
+                    case "lag":
+                        int ms;
+                        if (!int.TryParse(arg, out ms) || ms < 0) return "usage: lag MS";
+                        lag = ms;
+                        return "answers " + ms + " ms late";
                     case "listfail":
                         listFail = arg == "http" ? "http" : "code";
                         return "server list now fails (" + listFail + ")";
                     case "listok":
                         listFail = null;
                         return "server list ok";
+                    case "liststate":
+                        string[] st = arg.Split(' ');
+                        int id, state;
+                        if (st.Length != 2 || !int.TryParse(st[0], out id) || id < 1 || id > listStates.Length || !int.TryParse(st[1], out state))
+                            return "usage: liststate ID(1-" + listStates.Length + ") STATE";
+                        listStates[id - 1] = state;
+                        return "server " + id + " now in state " + state;
                 }
             }
             return "unknown command: " + line;
@@ -226,7 +257,7 @@ namespace GameServer
             string[] names = { "一服", "维护服", "新服" };
             string entries = string.Join(",", names.Select((n, i) => "{\"server_id\":\"" + (i + 1) + "\",\"server_name\":\"" + n
                 + "\",\"ip\":\"127.0.0.1\",\"port\":" + AccountPort + ",\"bgp_ip\":\"127.0.0.1\",\"bgp_port\":" + AccountPort
-                + ",\"state\":" + i + "}"));
+                + ",\"state\":" + listStates[i] + "}"));
             return "{\"code\":1,\"open_tips\":\"新服已开放\\\\n欢迎\",\"update_tips\":\"服务器维护中\\\\n请稍候\",\"server_list\":[" + entries + "]}";
         }
 
@@ -242,6 +273,7 @@ namespace GameServer
                     int size = BitConverter.ToUInt16(head, 0);
                     if (size < 4) break;
                     byte[] body = ReadExact(s.sock, size - 2);
+                    if (lag > 0) Thread.Sleep(lag);
                     lock (gate) Handle(s, BitConverter.ToInt16(body, 0), new R(body, 2));
                 }
             }
@@ -384,7 +416,7 @@ namespace GameServer
                 {
                     uint a = r.U32(), b = r.U32(), c = r.U32();
                     Log(w + " tick user=" + a + " data=" + b + " time=" + c);
-                    Send(s, 1309, new W().U32(a).U32(b).U32(c));
+                    if (!ticksOff) Send(s, 1309, new W().U32(a).U32(b).U32(c));
                     break;
                 }
                 case 1301:
@@ -620,12 +652,16 @@ namespace GameServer
             SendAttr(s, s.acc.id, 1, Total(s));
         }
 
+        /// <summary>A new ball. With its last ball the client dropped the whole scene (SceneManager.RemoveAllPlayer), so the map comes again.</summary>
         void Reborn(Session s)
         {
             if (s.mine.Count > 0) return;
             Thing me = NewThing(2, StartWeight, s.acc.roleName, s.acc.id);
             s.mine[me.id] = me;
-            SendPlayer(s, me);
+            foreach (Thing b in s.bots.Concat(new[] { me })) SendPlayer(s, b);
+            foreach (Thing t in s.thorns) SendMonster(s, t, t.id);
+            foreach (Thing f in s.foods.Values.Where(f => f.type == 5)) SendMonster(s, f, SporeCfg);
+            SendLights(s, s.foods.Values.Where(f => f.type == 3).ToList());
             SendAttr(s, s.acc.id, 1, Total(s));
         }
 

@@ -30,7 +30,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
+        internal static double suspended;   // seconds the app spent in the background (StandIn.Suspend)
+        public static float realtimeSinceStartup => (float)(clock.Elapsed.TotalSeconds + suspended);
         internal static void Advance(float realDelta) { deltaTime = realDelta * timeScale; time += deltaTime; frameCount++; }
     }
 

@@ -265,5 +265,8 @@ namespace UnityEngine
         internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => !i.over && ReferenceEquals(i.mb, mb) && i.name == name);
 
         internal static void Quit() => QuitRequested = true;
+
+        // The phone keeps the app in the background that long: no frame runs and the real-time clock moves on at once.
+        public static void Suspend(float seconds) => Time.suspended += seconds;
     }
 }

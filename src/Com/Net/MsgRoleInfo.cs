@@ -21,7 +21,9 @@ namespace Com.Net
             }
             else
             {
-                WaitingView.Instance.CloseView();
+                // Deferred by the same 30 ms as LoginView.ReconnectServer defers opening it: on a
+                // fast link the role data can come first, and an earlier close would leave it open.
+                TimerHeap.AddTimer(30, 0, () => WaitingView.Instance.CloseView());
             }
         }
     }

@@ -1,0 +1,330 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue 6: connection loss, heartbeat, quit, the phone's SDK callbacks and the logs, played at the console.
+    public class ConnectionTests
+    {
+        const string Unstable = "网络连接不稳定，请检查网络情况";
+        const string Reconnecting = "网络已断开，正在帮您重连中";
+        const string Countdown = "正在尝试重连中...剩余";
+        const string QuitDialog = "是否要退出游戏？";
+
+        [Fact]
+        public void HeartbeatEveryTwoSecondsMeasuresTheDelayAndWarnsOnlyEveryTenSeconds()
+        {
+            Environment.SetEnvironmentVariable("GAME_DEBUG", "1"); // debug on: MainView's debug panel with the FPS text
+            try
+            {
+                using (var game = new GameSession())
+                {
+                    EnterMatch(game);
+                    Assert.Matches("LblDebug \"\\S*\\d+ms", game.ShowUntil("帧数：")); // the FPS text and the ping
+                    game.Server.Command("lag 300");
+                    Eventually(() => Delay(game.Show()) >= 300, 5, "no late answer measured");
+                    Assert.InRange(Delay(game.Show()), 300, 999);
+
+                    game.Server.Command("ticks off");
+                    Assert.True(Delay(game.ShowUntil(Unstable, 10)) >= 2000); // the third tick finds two unanswered
+                    int ticks = Ticks(game);
+                    game.Send("wait 2.2"); // the notice closes after 2 s
+                    game.Show();
+                    var clock = Stopwatch.StartNew();
+                    while (clock.Elapsed.TotalSeconds < 3)
+                    {
+                        Assert.DoesNotContain(Unstable, game.Show()); // still unanswered, but not again within 10 s
+                        game.Send("wait 0.2");
+                    }
+                    Assert.InRange(Ticks(game) - ticks, 2, 3);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_DEBUG", null);
+            }
+        }
+
+        [Fact]
+        public void LostInTheMatchReconnectsInTwoStepsWhenTheServerIsBackInTime()
+        {
+            using (var game = new GameSession())
+            {
+                EnterMatch(game);
+                game.Server.Command("lag 400"); // a network's delay: the notice shows before the match is entered again
+                game.Server.Command("drop 8");
+                game.ShowUntil(Reconnecting, 8);
+                game.ShowUntil(Countdown, 6);
+                game.ShowUntil("重连成功", 8);
+                Eventually(() => Count(game, "game 1111") == 2, 5, "no new match entered"); // logged in again, back in a match
+                Assert.Equal(2, Count(game, "acct 1001"));
+                Assert.Equal(2, Count(game, "game 1101"));
+            }
+        }
+
+        [Fact]
+        public void LostInTheMatchWithTheServerNotBackReturnsToTheLoginView()
+        {
+            using (var game = new GameSession())
+            {
+                EnterMatch(game);
+                game.Server.Command("drop 60");
+                game.ShowUntil(Countdown, 10);
+                // The socket's own budget (netTryConnectTime) runs out a second before the countdown's:
+                // "网络已断开，..." then; "重连失败，..." when the connect attempts hang instead of being refused.
+                string ui = game.ShowUntil("返回登录界面重新进入", 15);
+                Assert.DoesNotContain("ReConnectView", ui);
+                game.Send("click BtnOk");
+                game.ShowUntil("btnStart");
+            }
+        }
+
+        [Fact]
+        public void LostOnTheLoginScreenShowsOnlyTheNotice()
+        {
+            using (var game = new GameSession())
+            {
+                game.Login();
+                Assert.True(game.Server.WaitFor("game 1101", 10000));
+                game.Server.Command("drop 60");
+                string ui = game.ShowUntil("无法连接到服务器", 15);
+                Assert.DoesNotContain("ConfirmView", ui);
+                Assert.DoesNotContain(Reconnecting, ui);
+                Assert.False(File.Exists(Path.Combine(game.Persistent, "outlog.txt"))); // develop mode writes no log file
+            }
+        }
+
+        [Fact]
+        public void EscapeOnAndroidAsksBeforeQuittingThroughTheSdk()
+        {
+            using (var game = SdkGame())
+            {
+                Assert.True(game.Server.WaitFor("game 1309", 5000));
+                game.Send("send driver ReceiveFuncSupport 6=1");
+                Press(game, "Escape");
+                game.WaitFor("currentActivity.showPlatformExitDialog()");
+                Assert.DoesNotContain(QuitDialog, game.Show());
+
+                game.Send("send driver ReceiveFuncSupport 6=0");
+                Press(game, "Escape");
+                game.ShowUntil(QuitDialog);
+                int ticks = Ticks(game);
+                game.Send("wait 3");
+                game.Show();
+                Assert.Equal(ticks, Ticks(game)); // the game stands still: no heartbeat
+                game.Send("click BtnCancel");
+                Eventually(() => Ticks(game) > ticks, 4, "no heartbeat after Cancel");
+
+                Press(game, "Escape");
+                game.ShowUntil(QuitDialog);
+                game.Send("click BtnSure");
+                game.WaitFor("currentActivity.SDKBeforeQuitGame()");
+                Assert.False(Ended(game));
+                game.Send("send driver SdkExitComplete");
+                Assert.True(Ended(game));
+            }
+        }
+
+        [Fact]
+        public void SdkModeWaitsForTheSdkLoginAndSendsItsAccount()
+        {
+            using (var game = new GameSession(runMode: 2, platform: "Android"))
+            {
+                game.WaitFor("currentActivity.SDKLogin()");
+                game.ShowUntil("SDK登录失败，请按‘确定’退出游戏重试！", 10);
+                Assert.DoesNotContain(game.Server.Received, l => l.StartsWith("acct"));
+                game.Send("send driver LoginComplete sdkname$sdkuid$sdkext");
+                Assert.True(game.Server.WaitFor("acct 1002 assaccount server=一服 name=sdkname uid=sdkuid ext=sdkext", 10000));
+                game.Login();
+            }
+        }
+
+        [Fact]
+        public void FailedCancelledOrBrokenSdkLoginsAskTheSdkAgain()
+        {
+            using (var game = new GameSession(runMode: 2, platform: "Android"))
+            {
+                game.WaitFor("currentActivity.SDKLogin()");
+                foreach (string answer in new[] { "LoginFailed x", "LoginCancel", "LoginError e" })
+                {
+                    game.Send("send driver " + answer);
+                    game.WaitFor("currentActivity.SDKLogin()", 5);
+                }
+            }
+        }
+
+        [Fact]
+        public void UpdateCheckAnswersGoOnToTheLoginOrQuit()
+        {
+            using (var game = new GameSession(runMode: 2, platform: "Android"))
+            {
+                game.WaitFor("currentActivity.SDKLogin()");
+                game.Send("send driver NotNewVersion");
+                game.WaitFor("currentActivity.SDKActivityBeforeLoginLog()", 5);
+                game.Send("send driver CheckVersionFailure");
+                game.WaitFor("currentActivity.SDKActivityBeforeLoginLog()", 5);
+                game.ShowUntil("LblFlowText \"版本检测失败\"", 5);
+                game.Send("send driver NetWorkError");
+                game.ShowUntil("网络链接错误", 5);
+                game.Send("click BtnOk");
+                Assert.True(Ended(game));
+            }
+        }
+
+        [Fact]
+        public void ACheatToolAmongTheProcessesWarnsAndQuits()
+        {
+            using (var game = SdkGame())
+            {
+                game.Send("send driver ReceiveProcessInfo 0|com.android.phone");
+                Assert.DoesNotContain("ConfirmView", game.Show());
+                game.Send("send driver ReceiveProcessInfo 0|com.BaMenShenQi.app");
+                game.ShowUntil("检测到作弊软件运行", 5);
+                game.Send("click BtnOk");
+                Assert.True(Ended(game));
+            }
+        }
+
+        [Fact]
+        public void LogoutAndSwitchUserLeaveTheMatchForTheLoginView()
+        {
+            using (var game = SdkGame())
+            {
+                foreach (string answer in new[] { "LogoutComplete", "LoginSwitchUserComplete u2$id2$ex2" })
+                {
+                    int left = Count(game, "game 1306 action action=22");
+                    game.Send("click btnStart");
+                    game.ShowUntil("lblmass");
+                    game.Send("send driver " + answer);
+                    string ui = game.ShowUntil("btnStart", 5);
+                    Assert.DoesNotContain("lblmass", ui);
+                    Eventually(() => Count(game, "game 1306 action action=22") == left + 1, 3, "the match was not left (1306 quit)");
+                }
+            }
+        }
+
+        [Fact]
+        public void BatteryBarsAndTheTimeInTheBackgroundDecideWhatComesBack()
+        {
+            using (var game = SdkGame())
+            {
+                game.Send("click btnStart");
+                Assert.Contains("level5", game.ShowUntil("lblmass"));
+                game.Send("send driver Batterychanged 50");
+                string ui = game.Show();
+                Assert.Contains("level3", ui);
+                Assert.DoesNotContain("level4", ui);
+
+                Background(game, 100);
+                Assert.DoesNotContain(Reconnecting, game.Show());
+                game.Server.Command("lag 400");
+                Background(game, 301); // over 5 minutes: reconnect
+                game.ShowUntil("重连成功", 5);
+                Assert.Equal(2, Count(game, "acct 1002"));
+                game.ShowUntil("lblmass");
+                Background(game, 1801); // over 30 minutes: back to the login view
+                ui = game.ShowUntil("btnStart", 5);
+                Assert.DoesNotContain("lblmass", ui);
+                Eventually(() => Count(game, "acct 1002") == 3, 5, "no new login from the login view");
+                game.Send("wait 0.3");
+                Assert.DoesNotContain("重连成功", game.Show()); // an ordinary login, no longer a reconnect
+            }
+        }
+
+        [Fact]
+        public void OutsideDevelopModeTheLogGoesToAFileAndTooManyExceptionsPause()
+        {
+            using (var game = new GameSession(runMode: 1, platform: "Android"))
+            {
+                game.WaitFor("game start:load asset finish");
+                // A battery level that is not a number throws inside the SDK callback: one exception each.
+                for (int i = 0; i < 100; i++) game.Send("send driver Batterychanged x");
+                Assert.DoesNotContain("异常有点多", game.Show());
+                game.Send("send driver Batterychanged x");
+                game.ShowUntil("异常有点多，重新登录游戏吧", 5);
+
+                string log;
+                using (var f = new FileStream(Path.Combine(game.Persistent, "outlog.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var r = new StreamReader(f)) log = r.ReadToEnd();
+                Assert.Contains("init file success", log);
+                Assert.Contains("game start:load asset finish", log);
+                Assert.Contains("FormatException", log);
+
+                game.Send("click BtnOk");
+                game.WaitFor("currentActivity.SDKBeforeQuitGame()");
+            }
+        }
+
+        // ------------------------------------------------------------------ helpers
+
+        static void EnterMatch(GameSession game)
+        {
+            game.Login();
+            Assert.True(game.Server.WaitFor("udp 11 register", 10000)); // the role data is in: Start enters at once
+            game.Send("type inputName Bob");
+            game.Send("click btnStart");
+            game.ShowUntil("lblmass");
+        }
+
+        /// <summary>Android in SDK mode, logged in by the SDK, on the login view.</summary>
+        static GameSession SdkGame()
+        {
+            var game = new GameSession(runMode: 2, platform: "Android");
+            game.WaitFor("currentActivity.SDKLogin()");
+            game.Send("send driver LoginComplete u1$id1$ex1");
+            game.Login();
+            Assert.True(game.Server.WaitFor("udp 11 register", 10000));
+            return game;
+        }
+
+        static void Press(GameSession game, string key)
+        {
+            game.Send("key " + key + " down");
+            game.Send("wait 0.1");
+            game.Send("key " + key + " up");
+        }
+
+        /// <summary>The phone puts the game in the background for that long, then brings it back.</summary>
+        static void Background(GameSession game, int seconds)
+        {
+            game.Send("send driver ReceiveOnPause");
+            game.Send("suspend " + seconds);
+            game.Send("send driver ReceiveOnResume");
+        }
+
+        static int Count(GameSession game, string received) => game.Server.Received.Count(l => l.StartsWith(received));
+
+        static int Ticks(GameSession game) => Count(game, "game 1309");
+
+        static void Eventually(Func<bool> condition, double seconds, string failure)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, failure);
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>The heartbeat delay that the FPS text shows ("延时：avg/delay").</summary>
+        static int Delay(string ui) => int.Parse(Regex.Match(ui, "延时：\\d+/(\\d+)").Groups[1].Value);
+
+        static bool Ended(GameSession game)
+        {
+            try
+            {
+                game.Send("wait 0.013");
+                game.WaitFor("> wait 0.013", 3);
+                return false;
+            }
+            catch (Xunit.Sdk.XunitException)
+            {
+                return true;
+            }
+        }
+    }
+}

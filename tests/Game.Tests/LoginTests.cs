@@ -1,0 +1,218 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue 4: the login through the account server and the game server, and entering the match, played at the console.
+    // The balls are not UI: `show` ends with the game world (`world NAME "name board"`, unnamed objects counted by kind).
+    public class LoginTests
+    {
+        const string CannotConnect = "无法连接到服务器";
+        const string StillConnecting = "正在连接服务器中，请稍后";
+
+        [Fact]
+        public void SelectingAServerLogsInWithTheSavedAccountAndTheRoleNameFillsTheNameField()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ballgame-test-" + Guid.NewGuid().ToString("N"));
+            var server = new GameServer.Server();
+            server.Start();
+            try
+            {
+                using (var game = new GameSession(persistent: dir, server: server))
+                {
+                    game.Login();   // a state-0 server: the login view connects by itself
+                    Got(game, "acct 1001 account account=guest server=一服");
+                    Got(game, "game 1101 connect idAccount=10001");
+                    Logged(game, "UDP recv MsgSocket");
+                    Assert.DoesNotContain("WaitingView", ShowUntil(game, ui => !ui.Contains("WaitingView"), "the waiting view closed"));
+                    game.Send("type inputName Bob");
+                    game.Send("click btnStart");
+                    Got(game, "game 1111 role action=4 idx=0 name=Bob");
+                }
+                using (var game = new GameSession(persistent: dir, server: server))
+                {
+                    game.Login();
+                    Logged(game, "UDP recv MsgSocket");
+                    Assert.Contains("acct 1001 account account=guest10001 server=一服", server.Received);   // the account the server named
+                    game.Send("type inputName Zed");
+                    game.Send("click btnServerList");
+                    game.Send("click btnServer1");
+                    ShowUntil(game, ui => ui.Contains("input=\"Bob\"") && !ui.Contains("WaitingView"), "the role's name, the waiting view closed");
+                    Assert.Equal(2, Count(server, "acct 1001 account account=guest10001"));
+                    Assert.Equal(3, Count(server, "game 1101 connect idAccount=10001"));
+                }
+            }
+            finally
+            {
+                server.Stop();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void StartWithANameEntersTheMatch()
+        {
+            using (var game = new GameSession())
+            {
+                game.Login();
+                Logged(game, "UDP recv MsgSocket");
+                game.Send("type inputName Bob");
+                game.Send("click btnStart");
+                game.ShowUntil("游戏资源正在加载");
+                string ui = ShowUntil(game, u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
+
+                Assert.Matches("world myself_140001_\\d+ \"Bob\"", ui);
+                Assert.Equal(4, Regex.Matches(ui, "world player_140001_\\d+ \"").Count);   // what the server sent: 4 others,
+                Assert.Contains("world thorn_#_# x6", ui);                                  // 6 thorns
+                Assert.Contains("world light__Light_# x200", ui);                           // and 200 lights
+                Assert.Matches("rank_my\\s+lblIndex \"\\[1fcd5c\\]5\\[-\\]\"\\s+lblName \"\\[1fcd5c\\]Bob\\[-\\]\"", ui);   // 5th of 5
+                for (int i = 1; i <= 5; i++) Assert.Contains("rank_" + i + "\n", ui);
+                Assert.Contains("lblName \"Bob\"", ui);   // the player's row among the five
+                Assert.Contains("lblmass \"质量:10\"", ui);
+
+                int left = Seconds(ui);
+                Assert.InRange(left, 290, 300);
+                game.Send("click BtnChat");
+                game.Send("type InputChat #open_debug");
+                game.Send("click BtnChat");
+                game.Send("wait 1.2");
+                ui = game.Show();
+                Assert.Matches("LblDebug \"\\[89f64f\\]\\d+ms\\[-\\]\"", ui);   // the ping
+                Assert.InRange(Seconds(ui), left - 4, left - 1);   // counting down
+            }
+        }
+
+        [Fact]
+        public void StartClickedWhileConnectingGoesOnOnceTheRoleDataHasCome()
+        {
+            using (var game = new GameSession())
+            {
+                game.Login();
+                Logged(game, "UDP recv MsgSocket");
+                game.Server.Command("drop 2");   // connects are refused for 2 s
+                game.Send("click btnServerList");
+                game.Send("click btnServer1");
+                game.Send("click btnStart");
+                game.ShowUntil(StillConnecting);
+                Assert.DoesNotContain(game.Server.Received, l => l.Contains(" 1111 "));
+
+                Got(game, "game 1111 role", 10);   // no second click
+                Assert.Equal(2, Count(game.Server, "game 1101 connect"));
+                string name = game.Server.Received.Single(l => l.Contains("game 1111 role")).Split(new[] { "name=" }, StringSplitOptions.None)[1];
+                string ui = ShowUntil(game, u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
+                Assert.Contains("rank_my", ui);
+                Assert.Matches("world myself_140001_\\d+ \"" + Regex.Escape(name) + "\"", ui);   // the name the role data put in
+            }
+        }
+
+        [Fact]
+        public void ARefusedAccountEndsInTheNoticeAndTheLoginScreenStaysUsable()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ballgame-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string key = UnityEngine.Application.dataPath;   // the game keys its PlayerPrefs by its data path
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.txt"), "s\t" + key + ":Account\trefuseMe\ns\t" + key + ":AccountPW\tpw\n");
+            try
+            {
+                using (var game = new GameSession(persistent: dir))
+                {
+                    game.Login();
+                    Got(game, "acct 1001 account account=refuseMe");
+                    string ui = game.ShowUntil(CannotConnect, 15);   // the refused account retried for 5 s, then given up
+                    Assert.DoesNotContain("WaitingView", ui);
+                    Assert.DoesNotContain(game.Server.Received, l => l.StartsWith("game "));
+
+                    int tries = Count(game.Server, "account=refuseMe");
+                    game.Send("click btnStart");   // Start tries again
+                    game.ShowUntil("WaitingView");
+                    Assert.True(SpinWait.SpinUntil(() => Count(game.Server, "account=refuseMe") > tries, 5000));
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void AnUnreachableServerShowsTheNotice()
+        {
+            var server = new GameServer.Server();
+            server.Start();
+            server.Command("drop 60");   // the account and game servers refuse connects; the server list still answers
+            try
+            {
+                using (var game = new GameSession(server: server))
+                {
+                    game.Login();
+                    string ui = game.ShowUntil(CannotConnect, 15);
+                    Assert.DoesNotContain("WaitingView", ui);
+                    Assert.Contains("btnStart", ui);
+                    Assert.DoesNotContain(server.Received, l => l.StartsWith("acct ") || l.StartsWith("game "));
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void TheUdpRegistrationStopsRepeatingAndEchoesGoOut()
+        {
+            using (var game = new GameSession())
+            {
+                game.Login();
+                Logged(game, "UDP recv MsgSocket，注册成功");
+                game.Send("wait 1.5");   // five periods of RegisterSocket (0.3 s)
+                game.Show();
+                Assert.Equal(1, Count(game.Server, "udp 11 register"));
+                Got(game, "udp 12 echo");
+                int echoes = Count(game.Server, "udp 12 echo");
+                game.Send("wait 2.1");   // one heartbeat period
+                game.Show();
+                Assert.InRange(Count(game.Server, "udp 12 echo") - echoes, 1, 2);
+            }
+        }
+
+        /// <summary>Waits until the server has received a message line holding text.</summary>
+        static void Got(GameSession game, string text, double seconds = 5)
+        {
+            Assert.True(game.Server.WaitFor(text, (int)(seconds * 1000)), "the server never got \"" + text + "\"; it got:\n"
+                + string.Join("\n", game.Server.Received) + "\ngame output:\n" + game.Output);
+        }
+
+        static int Count(GameServer.Server server, string text) => server.Received.Count(l => l.Contains(text));
+
+        /// <summary>Seconds left on lblTime (mm:ss).</summary>
+        static int Seconds(string ui)
+        {
+            var m = Regex.Match(ui, "lblTime \"(\\d+):(\\d+)\"");
+            Assert.True(m.Success, "no lblTime in:\n" + ui);
+            return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
+        }
+
+        /// <summary>Waits until the game's output so far (any line, waited for or not) holds text.</summary>
+        static void Logged(GameSession game, string text, double seconds = 20)
+        {
+            Assert.True(SpinWait.SpinUntil(() => game.Output.Contains(text), TimeSpan.FromSeconds(seconds)), "never logged: " + text);
+        }
+
+        static string ShowUntil(GameSession game, Func<string, bool> ok, string what, double seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            string ui;
+            while (!ok(ui = game.Show()))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "UI never showed " + what + ":\n" + ui + "\ngame output:\n" + game.Output);
+                game.Send("wait 0.2");
+            }
+            return ui;
+        }
+    }
+}
