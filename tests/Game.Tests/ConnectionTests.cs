@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -18,34 +17,26 @@ namespace Game.Tests
         [Fact]
         public void HeartbeatEveryTwoSecondsMeasuresTheDelayAndWarnsOnlyEveryTenSeconds()
         {
-            Environment.SetEnvironmentVariable("GAME_DEBUG", "1"); // debug on: MainView's debug panel with the FPS text
-            try
+            using (var game = new GameSession(debug: true)) // debug on: MainView's debug panel with the FPS text
             {
-                using (var game = new GameSession())
-                {
-                    EnterMatch(game);
-                    Assert.Matches("LblDebug \"\\S*\\d+ms", game.ShowUntil("帧数：")); // the FPS text and the ping
-                    game.Server.Command("lag 300");
-                    Eventually(() => Delay(game.Show()) >= 300, 5, "no late answer measured");
-                    Assert.InRange(Delay(game.Show()), 300, 999);
+                game.EnterMatch();
+                Assert.Matches("LblDebug \"\\S*\\d+ms", game.ShowUntil("帧数：")); // the FPS text and the ping
+                game.Server.Command("lag 300");
+                game.Eventually(() => Delay(game.Show()) >= 300, 5, "no late answer measured");
+                Assert.InRange(Delay(game.Show()), 300, 999);
 
-                    game.Server.Command("ticks off");
-                    Assert.True(Delay(game.ShowUntil(Unstable, 10)) >= 2000); // the third tick finds two unanswered
-                    int ticks = Ticks(game);
-                    game.Send("wait 2.2"); // the notice closes after 2 s
-                    game.Show();
-                    var clock = Stopwatch.StartNew();
-                    while (clock.Elapsed.TotalSeconds < 3)
-                    {
-                        Assert.DoesNotContain(Unstable, game.Show()); // still unanswered, but not again within 10 s
-                        game.Send("wait 0.2");
-                    }
-                    Assert.InRange(Ticks(game) - ticks, 2, 3);
+                game.Server.Command("ticks off");
+                Assert.True(Delay(game.ShowUntil(Unstable, 10)) >= 2000); // the third tick finds two unanswered
+                int ticks = Ticks(game);
+                game.Send("wait 2.2"); // the notice closes after 2 s
+                game.Show();
+                var clock = Stopwatch.StartNew();
+                while (clock.Elapsed.TotalSeconds < 3)
+                {
+                    Assert.DoesNotContain(Unstable, game.Show()); // still unanswered, but not again within 10 s
+                    game.Send("wait 0.2");
                 }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_DEBUG", null);
+                Assert.InRange(Ticks(game) - ticks, 2, 3);
             }
         }
 
@@ -54,15 +45,15 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                EnterMatch(game);
+                game.EnterMatch();
                 game.Server.Command("lag 400"); // a network's delay: the notice shows before the match is entered again
                 game.Server.Command("drop 8");
                 game.ShowUntil(Reconnecting, 8);
                 game.ShowUntil(Countdown, 6);
                 game.ShowUntil("重连成功", 8);
-                Eventually(() => Count(game, "game 1111") == 2, 5, "no new match entered"); // logged in again, back in a match
-                Assert.Equal(2, Count(game, "acct 1001"));
-                Assert.Equal(2, Count(game, "game 1101"));
+                game.Eventually(() => game.Received("game 1111") == 2, 5, "no new match entered"); // logged in again, back in a match
+                Assert.Equal(2, game.Received("acct 1001"));
+                Assert.Equal(2, game.Received("game 1101"));
             }
         }
 
@@ -71,7 +62,7 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                EnterMatch(game);
+                game.EnterMatch();
                 game.Server.Command("drop 60");
                 game.ShowUntil(Countdown, 10);
                 // The socket's own budget (netTryConnectTime) runs out a second before the countdown's:
@@ -117,7 +108,7 @@ namespace Game.Tests
                 game.Show();
                 Assert.Equal(ticks, Ticks(game)); // the game stands still: no heartbeat
                 game.Send("click BtnCancel");
-                Eventually(() => Ticks(game) > ticks, 4, "no heartbeat after Cancel");
+                game.Eventually(() => Ticks(game) > ticks, 4, "no heartbeat after Cancel");
 
                 Press(game, "Escape");
                 game.ShowUntil(QuitDialog);
@@ -196,13 +187,13 @@ namespace Game.Tests
             {
                 foreach (string answer in new[] { "LogoutComplete", "LoginSwitchUserComplete u2$id2$ex2" })
                 {
-                    int left = Count(game, "game 1306 action action=22");
+                    int left = game.Received("game 1306 action action=22");
                     game.Send("click btnStart");
                     game.ShowUntil("lblmass");
                     game.Send("send driver " + answer);
                     string ui = game.ShowUntil("btnStart", 5);
                     Assert.DoesNotContain("lblmass", ui);
-                    Eventually(() => Count(game, "game 1306 action action=22") == left + 1, 3, "the match was not left (1306 quit)");
+                    game.Eventually(() => game.Received("game 1306 action action=22") == left + 1, 3, "the match was not left (1306 quit)");
                 }
             }
         }
@@ -224,12 +215,12 @@ namespace Game.Tests
                 game.Server.Command("lag 400");
                 Background(game, 301); // over 5 minutes: reconnect
                 game.ShowUntil("重连成功", 5);
-                Assert.Equal(2, Count(game, "acct 1002"));
+                Assert.Equal(2, game.Received("acct 1002"));
                 game.ShowUntil("lblmass");
                 Background(game, 1801); // over 30 minutes: back to the login view
                 ui = game.ShowUntil("btnStart", 5);
                 Assert.DoesNotContain("lblmass", ui);
-                Eventually(() => Count(game, "acct 1002") == 3, 5, "no new login from the login view");
+                game.Eventually(() => game.Received("acct 1002") == 3, 5, "no new login from the login view");
                 game.Send("wait 0.3");
                 Assert.DoesNotContain("重连成功", game.Show()); // an ordinary login, no longer a reconnect
             }
@@ -261,15 +252,6 @@ namespace Game.Tests
 
         // ------------------------------------------------------------------ helpers
 
-        static void EnterMatch(GameSession game)
-        {
-            game.Login();
-            Assert.True(game.Server.WaitFor("udp 11 register", 10000)); // the role data is in: Start enters at once
-            game.Send("type inputName Bob");
-            game.Send("click btnStart");
-            game.ShowUntil("lblmass");
-        }
-
         /// <summary>Android in SDK mode, logged in by the SDK, on the login view.</summary>
         static GameSession SdkGame()
         {
@@ -296,19 +278,7 @@ namespace Game.Tests
             game.Send("send driver ReceiveOnResume");
         }
 
-        static int Count(GameSession game, string received) => game.Server.Received.Count(l => l.StartsWith(received));
-
-        static int Ticks(GameSession game) => Count(game, "game 1309");
-
-        static void Eventually(Func<bool> condition, double seconds, string failure)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, failure);
-                System.Threading.Thread.Sleep(50);
-            }
-        }
+        static int Ticks(GameSession game) => game.Received("game 1309");
 
         /// <summary>The heartbeat delay that the FPS text shows ("延时：avg/delay").</summary>
         static int Delay(string ui) => int.Parse(Regex.Match(ui, "延时：\\d+/(\\d+)").Groups[1].Value);

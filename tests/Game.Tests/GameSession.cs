@@ -23,7 +23,7 @@ namespace Game.Tests
         int cursor;
         readonly bool ownsServer, ownsPersistent;
 
-        public GameSession(int runMode = 0, string platform = "WindowsEditor", string persistent = null, GameServer.Server server = null)
+        public GameSession(int runMode = 0, string platform = "WindowsEditor", string persistent = null, GameServer.Server server = null, bool debug = false)
         {
             Server = server;
             if (Server == null)
@@ -48,6 +48,7 @@ namespace Game.Tests
             info.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:" + Server.HttpPort;
             info.EnvironmentVariables["UNITY_PERSISTENT_PATH"] = Persistent;
             info.EnvironmentVariables["UNITY_PLATFORM"] = platform;
+            if (debug) info.EnvironmentVariables["GAME_DEBUG"] = "1";
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add("stderr: " + e.Data); };
@@ -113,21 +114,66 @@ namespace Game.Tests
         /// <summary>Polls `show` until the UI holds text.</summary>
         public string ShowUntil(string text, double seconds = 20)
         {
+            return ShowUntil(ui => ui.Contains(text), "\"" + text + "\"", seconds);
+        }
+
+        /// <summary>Polls `show` until the UI no longer holds text.</summary>
+        public string ShowUntilGone(string text, double seconds = 20)
+        {
+            return ShowUntil(ui => !ui.Contains(text), "\"" + text + "\" gone", seconds);
+        }
+
+        /// <summary>Polls `show` until ok(UI); what names the awaited UI in the failure.</summary>
+        public string ShowUntil(Func<string, bool> ok, string what, double seconds = 20)
+        {
             var clock = Stopwatch.StartNew();
             string ui = "";
             while (clock.Elapsed.TotalSeconds < seconds)
             {
                 ui = Show();
-                if (ui.Contains(text)) return ui;
+                if (ok(ui)) return ui;
                 Send("wait 0.2");
             }
-            throw new Xunit.Sdk.XunitException("UI never showed \"" + text + "\"; last UI:\n" + ui + "\noutput:\n" + Tail());
+            throw new Xunit.Sdk.XunitException("UI never showed " + what + "; last UI:\n" + ui + "\noutput:\n" + Tail());
         }
 
         /// <summary>Boots to the login view, with its server list loaded.</summary>
         public string Login()
         {
             return ShowUntil("btnServerList", 40);
+        }
+
+        /// <summary>From the login view, once the game server's role data is in: types the name, starts and waits for the match.</summary>
+        public string EnterMatch(string name = "Bob")
+        {
+            Login();
+            Assert.True(Server.WaitFor("udp 11 register", 10000), "no UDP registration");   // it follows the role data (1112): Start enters at once
+            Send("type inputName " + name);
+            Send("click btnStart");
+            return ShowUntil(ui => ui.Contains("lblTime \"0") && !ui.Contains("LoadingView"), "the match");   // the map loaded
+        }
+
+        /// <summary>How many lines the server has received that contain text.</summary>
+        public int Received(string text)
+        {
+            return Server.Received.Count(l => l.Contains(text));
+        }
+
+        /// <summary>Waits until the output so far (any line, waited for or not) holds text.</summary>
+        public void Logged(string text, double seconds = 20)
+        {
+            Eventually(() => Output.Contains(text), seconds, "never logged: " + text);
+        }
+
+        /// <summary>Waits until condition holds.</summary>
+        public void Eventually(Func<bool> condition, double seconds, string failure)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds >= seconds) throw new Xunit.Sdk.XunitException(failure + "; output:\n" + Tail());
+                Thread.Sleep(20);
+            }
         }
 
         string Tail()

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -28,8 +27,8 @@ namespace Game.Tests
                     game.Login();   // a state-0 server: the login view connects by itself
                     Got(game, "acct 1001 account account=guest server=一服");
                     Got(game, "game 1101 connect idAccount=10001");
-                    Logged(game, "UDP recv MsgSocket");
-                    Assert.DoesNotContain("WaitingView", ShowUntil(game, ui => !ui.Contains("WaitingView"), "the waiting view closed"));
+                    game.Logged("UDP recv MsgSocket");
+                    Assert.DoesNotContain("WaitingView", game.ShowUntilGone("WaitingView"));
                     game.Send("type inputName Bob");
                     game.Send("click btnStart");
                     Got(game, "game 1111 role action=4 idx=0 name=Bob");
@@ -37,14 +36,14 @@ namespace Game.Tests
                 using (var game = new GameSession(persistent: dir, server: server))
                 {
                     game.Login();
-                    Logged(game, "UDP recv MsgSocket");
+                    game.Logged("UDP recv MsgSocket");
                     Assert.Contains("acct 1001 account account=guest10001 server=一服", server.Received);   // the account the server named
                     game.Send("type inputName Zed");
                     game.Send("click btnServerList");
                     game.Send("click btnServer1");
-                    ShowUntil(game, ui => ui.Contains("input=\"Bob\"") && !ui.Contains("WaitingView"), "the role's name, the waiting view closed");
-                    Assert.Equal(2, Count(server, "acct 1001 account account=guest10001"));
-                    Assert.Equal(3, Count(server, "game 1101 connect idAccount=10001"));
+                    game.ShowUntil(ui => ui.Contains("input=\"Bob\"") && !ui.Contains("WaitingView"), "the role's name, the waiting view closed");
+                    Assert.Equal(2, game.Received("acct 1001 account account=guest10001"));
+                    Assert.Equal(3, game.Received("game 1101 connect idAccount=10001"));
                 }
             }
             finally
@@ -60,11 +59,11 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 game.Login();
-                Logged(game, "UDP recv MsgSocket");
+                game.Logged("UDP recv MsgSocket");
                 game.Send("type inputName Bob");
                 game.Send("click btnStart");
                 game.ShowUntil("游戏资源正在加载");
-                string ui = ShowUntil(game, u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
+                string ui = game.ShowUntil(u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
 
                 Assert.Matches("world myself_140001_\\d+ \"Bob\"", ui);
                 Assert.Equal(4, Regex.Matches(ui, "world player_140001_\\d+ \"").Count);   // what the server sent: 4 others,
@@ -93,7 +92,7 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 game.Login();
-                Logged(game, "UDP recv MsgSocket");
+                game.Logged("UDP recv MsgSocket");
                 game.Server.Command("drop 2");   // connects are refused for 2 s
                 game.Send("click btnServerList");
                 game.Send("click btnServer1");
@@ -102,9 +101,9 @@ namespace Game.Tests
                 Assert.DoesNotContain(game.Server.Received, l => l.Contains(" 1111 "));
 
                 Got(game, "game 1111 role", 10);   // no second click
-                Assert.Equal(2, Count(game.Server, "game 1101 connect"));
+                Assert.Equal(2, game.Received("game 1101 connect"));
                 string name = game.Server.Received.Single(l => l.Contains("game 1111 role")).Split(new[] { "name=" }, StringSplitOptions.None)[1];
-                string ui = ShowUntil(game, u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
+                string ui = game.ShowUntil(u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
                 Assert.Contains("rank_my", ui);
                 Assert.Matches("world myself_140001_\\d+ \"" + Regex.Escape(name) + "\"", ui);   // the name the role data put in
             }
@@ -127,10 +126,10 @@ namespace Game.Tests
                     Assert.DoesNotContain("WaitingView", ui);
                     Assert.DoesNotContain(game.Server.Received, l => l.StartsWith("game "));
 
-                    int tries = Count(game.Server, "account=refuseMe");
+                    int tries = game.Received("account=refuseMe");
                     game.Send("click btnStart");   // Start tries again
                     game.ShowUntil("WaitingView");
-                    Assert.True(SpinWait.SpinUntil(() => Count(game.Server, "account=refuseMe") > tries, 5000));
+                    Assert.True(SpinWait.SpinUntil(() => game.Received("account=refuseMe") > tries, 5000));
                 }
             }
             finally
@@ -168,15 +167,15 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 game.Login();
-                Logged(game, "UDP recv MsgSocket，注册成功");
+                game.Logged("UDP recv MsgSocket，注册成功");
                 game.Send("wait 1.5");   // five periods of RegisterSocket (0.3 s)
                 game.Show();
-                Assert.Equal(1, Count(game.Server, "udp 11 register"));
+                Assert.Equal(1, game.Received("udp 11 register"));
                 Got(game, "udp 12 echo");
-                int echoes = Count(game.Server, "udp 12 echo");
+                int echoes = game.Received("udp 12 echo");
                 game.Send("wait 2.1");   // one heartbeat period
                 game.Show();
-                Assert.InRange(Count(game.Server, "udp 12 echo") - echoes, 1, 2);
+                Assert.InRange(game.Received("udp 12 echo") - echoes, 1, 2);
             }
         }
 
@@ -187,32 +186,12 @@ namespace Game.Tests
                 + string.Join("\n", game.Server.Received) + "\ngame output:\n" + game.Output);
         }
 
-        static int Count(GameServer.Server server, string text) => server.Received.Count(l => l.Contains(text));
-
         /// <summary>Seconds left on lblTime (mm:ss).</summary>
         static int Seconds(string ui)
         {
             var m = Regex.Match(ui, "lblTime \"(\\d+):(\\d+)\"");
             Assert.True(m.Success, "no lblTime in:\n" + ui);
             return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
-        }
-
-        /// <summary>Waits until the game's output so far (any line, waited for or not) holds text.</summary>
-        static void Logged(GameSession game, string text, double seconds = 20)
-        {
-            Assert.True(SpinWait.SpinUntil(() => game.Output.Contains(text), TimeSpan.FromSeconds(seconds)), "never logged: " + text);
-        }
-
-        static string ShowUntil(GameSession game, Func<string, bool> ok, string what, double seconds = 20)
-        {
-            var clock = Stopwatch.StartNew();
-            string ui;
-            while (!ok(ui = game.Show()))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "UI never showed " + what + ":\n" + ui + "\ngame output:\n" + game.Output);
-                game.Send("wait 0.2");
-            }
-            return ui;
         }
     }
 }

@@ -14,32 +14,13 @@ namespace Game.Tests
     {
         static GameSession Start()
         {
-            Environment.SetEnvironmentVariable("GAME_DEBUG", "1");   // the host child takes it at its start
-            try { return new GameSession(); }
-            finally { Environment.SetEnvironmentVariable("GAME_DEBUG", null); }
+            return new GameSession(debug: true);
         }
 
-        /// <summary>From the login view, once the game server's role data is in (or with again = true: back from a match).</summary>
-        static string EnterMatch(GameSession game, bool again = false)
+        /// <summary>The match from the login view (also back from a match), with Bob's ball loaded.</summary>
+        static string EnterMatch(GameSession game)
         {
-            if (again)
-            {
-                game.ShowUntil("btnStart");
-            }
-            else
-            {
-                game.Login();
-                // The UDP registration follows the role data (1112): a start clicked before that, under the still open
-                // WaitingView, would go out once more with the role name that 1112 puts in.
-                var clock = System.Diagnostics.Stopwatch.StartNew();
-                while (!game.Output.Contains("注册成功"))
-                {
-                    Assert.True(clock.Elapsed.TotalSeconds < 20, "no UDP registration");
-                    System.Threading.Thread.Sleep(100);
-                }
-            }
-            game.Send("type inputName Bob");
-            game.Send("click btnStart");
+            game.EnterMatch();
             string ui = game.ShowUntil("半径：0.26");   // the ball is loaded (weight 10)
             Assert.Equal("1", Overlay(ui, "自己球数"));
             return ui;
@@ -62,19 +43,6 @@ namespace Game.Tests
             game.Send("wait 0.4");
             return game.Show();
         }
-
-        static void ShowUntilGone(GameSession game, string text, double seconds)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            string ui;
-            while ((ui = game.Show()).Contains(text))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "UI still shows \"" + text + "\":\n" + ui);
-                game.Send("wait 0.2");
-            }
-        }
-
-        static int Received(GameSession game, string text) => game.Server.Received.Count(l => l.Contains(text));
 
         [Fact]
         public void KeysAndJoystickMoveTheBallAndTheCameraFollows()
@@ -138,11 +106,11 @@ namespace Game.Tests
                 game.Send("release BtnSpore");
                 game.WaitFor("clip=spit");
                 Settled(game);
-                int held = Received(game, "action=14");
+                int held = game.Received("action=14");
                 Assert.InRange(held, 3, 5);   // at 100, 200, 300 ms
                 string ui = game.ShowUntil("孢子：1/0");   // one ball of weight 10 spits once; then it is too light
                 Assert.Contains("lblmass \"质量:4\"", ui);
-                Assert.Equal(held, Received(game, "action=14"));
+                Assert.Equal(held, game.Received("action=14"));
 
                 game.Send("click BtnSet");
                 game.ShowUntil("SporeCheckBox [on]");
@@ -152,7 +120,7 @@ namespace Game.Tests
                 game.Send("wait 0.35");
                 game.Send("release BtnSpore");
                 Settled(game);
-                Assert.Equal(held + 1, Received(game, "action=14"));   // the switch off: only the first
+                Assert.Equal(held + 1, game.Received("action=14"));   // the switch off: only the first
             }
         }
 
@@ -214,10 +182,10 @@ namespace Game.Tests
                 Assert.True(game.Server.WaitFor("action action=22"));
                 Assert.DoesNotContain("ReliveView", game.ShowUntil("btnStart"));
 
-                EnterMatch(game, again: true);
+                EnterMatch(game);
                 game.Server.Command("kill");
                 game.ShowUntil("复活(1)", 8);
-                ShowUntilGone(game, "ReliveView", 3);   // the countdown closes it
+                game.ShowUntilGone("ReliveView", 3);   // the countdown closes it
             }
         }
 
@@ -261,9 +229,9 @@ namespace Game.Tests
                     Assert.Contains("ImgBg sprite=" + b[2], ui);   // sprite and label colour share the band
                     game.Send("click BG");
                     game.ShowUntil("btnStart", 8);   // before the 10 s countdown
-                    EnterMatch(game, again: true);
+                    EnterMatch(game);
                 }
-                Assert.Equal(4, Received(game, "action action=22"));
+                Assert.Equal(4, game.Received("action action=22"));
             }
         }
     }

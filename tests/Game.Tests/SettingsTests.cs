@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,55 +12,12 @@ namespace Game.Tests
         // The split and spore buttons as `show` prints them at their default size and alpha.
         const string SplitDefault = "BtnShoot sprite=btn_split\n", SporeDefault = "BtnSpore sprite=btn_spore\n";
 
-        static string EnterMatch(GameSession game, string name = "Bob")
-        {
-            game.Login();
-            game.Send("type inputName " + name);
-            game.Send("click btnStart");
-            var clock = Stopwatch.StartNew();
-            string ui;
-            while (!(ui = game.ShowUntil("lblmass")).Contains("lblTime \"0") || ui.Contains("LoadingView"))   // the map loaded
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "the match never showed:\n" + ui);
-                game.Send("wait 0.2");
-            }
-            return ui;
-        }
-
-        /// <summary>Polls `show` until the UI no longer holds text.</summary>
-        static string ShowUntilGone(GameSession game, string text, double seconds = 20)
-        {
-            var clock = Stopwatch.StartNew();
-            string ui;
-            while (true)
-            {
-                ui = game.Show();
-                if (!ui.Contains(text)) return ui;
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "UI still shows \"" + text + "\":\n" + ui);
-                game.Send("wait 0.2");
-            }
-        }
-
-        /// <summary>Waits until the output so far (not only after the last wait) holds text.</summary>
-        static void Logged(GameSession game, string text)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!game.Output.Contains(text))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "no line with \"" + text + "\"");
-                game.Send("wait 0.2");
-                game.Show();
-            }
-        }
-
-        static int Received(GameSession game, string text) => game.Server.Received.Count(l => l.Contains(text));
-
         [Fact]
         public void BestViewShowsTheServersBestAndItsButtonsWork()
         {
             using (var game = new GameSession())
             {
-                EnterMatch(game);
+                game.EnterMatch();
                 game.Server.Command("gameover 2");   // a finished game: Bob (weight 1000) is yesterday's best
                 game.ShowUntil("LblRank");
                 game.Send("click BG");
@@ -77,7 +33,7 @@ namespace Game.Tests
                 game.ShowUntil("暂未开放");
                 game.Send("click BeyondBtn");
                 game.ShowUntil("lblmass");
-                Assert.Equal(2, Received(game, "role action=4 idx=0 name=Bob"));
+                Assert.Equal(2, game.Received("role action=4 idx=0 name=Bob"));
             }
         }
 
@@ -86,11 +42,11 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                Assert.DoesNotContain("Notice", EnterMatch(game));
+                Assert.DoesNotContain("Notice", game.EnterMatch());
                 Assert.Equal("notice sent to 1", game.Server.Command("notice 今晚 维护"));
                 game.ShowUntil("lblNotice \"今晚 维护\"");
                 var clock = Stopwatch.StartNew();
-                ShowUntilGone(game, "Notice");
+                game.ShowUntilGone("Notice");
                 // 600 wide background + label + 10 at noticeSpeed 100/s: about 7 s
                 Assert.InRange(clock.Elapsed.TotalSeconds, 5, 12);
             }
@@ -101,9 +57,9 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                string ui = EnterMatch(game);
+                string ui = game.EnterMatch();
                 Assert.Contains(SplitDefault, ui);
-                Logged(game, "AudioSource.Play clip=bgm_map loop=True");
+                game.Logged("AudioSource.Play clip=bgm_map loop=True", 10);
 
                 game.Send("click BtnSet");
                 game.ShowUntil("MusicCheckBox [on]");
@@ -127,7 +83,7 @@ namespace Game.Tests
                 game.WaitFor("AudioSource.Stop clip=bgm_map");
                 game.Send("toggle SoundCheckBox");
                 game.Send("click CloseBtn");
-                ShowUntilGone(game, "SettingView");
+                game.ShowUntilGone("SettingView");
                 game.Send("click BtnShoot");
                 Assert.True(game.Server.WaitFor("action action=13"));
                 game.Send("wait 0.5");
@@ -164,7 +120,7 @@ namespace Game.Tests
                     game.Send("slide SplitSlider 1");
                     game.Send("slide alphaSlider 0");
                     game.Send("click CloseBtn");
-                    string ui = EnterMatch(game);
+                    string ui = game.EnterMatch();
                     Assert.Contains(split, ui);
                     Assert.Contains(spore, ui);
                 }
@@ -184,17 +140,17 @@ namespace Game.Tests
                     Assert.Contains("alphaSlider value=0\n", ui);
                     game.Send("click CloseBtn");
 
-                    ui = EnterMatch(game);
+                    ui = game.EnterMatch();
                     Assert.Contains(split, ui);
                     Assert.Contains(spore, ui);
-                    int spits = Received(game, "action action=14");
+                    int spits = game.Received("action action=14");
                     game.Send("click BtnShoot");
                     game.Send("press BtnSpore");
                     game.Send("wait 0.7");
                     game.Send("release BtnSpore");
                     game.Send("wait 1.2");
                     game.Show();
-                    Assert.Equal(spits + 1, Received(game, "action action=14"));   // the spore switch is off: no repeat
+                    Assert.Equal(spits + 1, game.Received("action action=14"));   // the spore switch is off: no repeat
                     Assert.Contains(game.Server.Received, l => l.Contains("action action=13"));
                     Assert.DoesNotContain("AudioSource.Play", game.Output);
                 }
@@ -211,7 +167,7 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                string ui = EnterMatch(game);
+                string ui = game.EnterMatch();
                 Assert.DoesNotContain("InputChat", ui);
                 Assert.DoesNotContain("Debug", ui);
 
@@ -227,7 +183,7 @@ namespace Game.Tests
                 game.Send("click BtnChat");
                 game.Send("type InputChat #open_debug");
                 game.Send("click BtnChat");
-                ShowUntilGone(game, "ImgDebug");
+                game.ShowUntilGone("ImgDebug");
             }
         }
 
@@ -238,8 +194,8 @@ namespace Game.Tests
             {
                 game.Login();
                 Assert.DoesNotContain("AudioSource.Play", game.Output);   // the login view plays no music (id 0)
-                EnterMatch(game);
-                Logged(game, "AudioSource.Play clip=bgm_map loop=True volume=1 on driver");   // 240005
+                game.EnterMatch();
+                game.Logged("AudioSource.Play clip=bgm_map loop=True volume=1 on driver", 10);   // 240005
                 game.Send("click BtnShoot");
                 game.WaitFor("AudioSource.PlayOneShot clip=split loop=False");               // 240002
                 game.Server.Command("gameover 1");

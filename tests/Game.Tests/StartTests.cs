@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -18,42 +17,16 @@ namespace Game.Tests
         }
 
         /// <summary>Waits until the game has logged its `count`-th UDP registration: a server's login went through.</summary>
-        static void Registered(GameSession game, int count)
-        {
-            var clock = Stopwatch.StartNew();
-            while (Regex.Matches(game.Output, "注册成功").Count < count)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 40, "fewer than " + count + " logins went through:\n" + game.Output);
-                System.Threading.Thread.Sleep(20);
-            }
-        }
+        static void Registered(GameSession game, int count) =>
+            game.Eventually(() => Regex.Matches(game.Output, "注册成功").Count >= count, 40, "fewer than " + count + " logins went through");
 
         static string Name(string ui) => Regex.Match(ui, "inputName input=\"([^\"]*)\"").Groups[1].Value;
 
         static string DefaultServer(string ui) => Regex.Match(ui, "btnDefaultServer\n *Label \"([^\"]*)\"").Groups[1].Value;
 
         /// <summary>Waits until the server has received `count` lines holding text.</summary>
-        static void Received(GameSession game, string text, int count)
-        {
-            var clock = Stopwatch.StartNew();
-            while (game.Server.Received.Count(l => l.Contains(text)) < count)
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "the server got fewer than " + count + " \"" + text + "\"");
-                System.Threading.Thread.Sleep(20);
-            }
-        }
-
-        static string ShowUntilGone(GameSession game, string text)
-        {
-            var clock = Stopwatch.StartNew();
-            string ui;
-            while ((ui = game.Show()).Contains(text))
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "UI still shows \"" + text + "\":\n" + ui);
-                game.Send("wait 0.1");
-            }
-            return ui;
-        }
+        static void Received(GameSession game, string text, int count) =>
+            game.Eventually(() => game.Received(text) >= count, 10, "the server got fewer than " + count + " \"" + text + "\"");
 
         static string[] RandomNames()
         {
@@ -69,13 +42,13 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 Assert.Matches("loading_info2 \"游戏资源正在加载：\\d+%\"", game.ShowUntil("LoadingView"));
-                string ui = Ready(game);
+                Ready(game);
+                string ui = game.ShowUntilGone("LoadingView", 5);   // closed with a 0.5 s fade
                 foreach (var step in new[] { "common", "font", "cfgdata", "manifest", "sound" })
                     Assert.Contains("game start:loading " + step + " finish", game.Output);
                 Assert.Contains("game start:load asset finish", game.Output);
                 Assert.DoesNotContain("[Error]", game.Output);
                 Assert.DoesNotContain("[Exception]", game.Output);
-                Assert.DoesNotContain("LoadingView", ui);
                 Assert.Contains(Name(ui), RandomNames());
                 Assert.Contains("lblName \"" + Name(ui) + "\"", ui);
                 Assert.Equal("一服", DefaultServer(ui));
@@ -107,7 +80,7 @@ namespace Game.Tests
                 Assert.Contains("LblText \"服务器维护中\\n请稍候\"", game.ShowUntil("ConfirmView"));
                 Received(game, "http GET", 2);
                 game.Send("click BtnOk");
-                ShowUntilGone(game, "ConfirmView");
+                game.ShowUntilGone("ConfirmView", 10);
 
                 game.Send("click btnServerList");
                 game.Send("click btnServer3");
@@ -157,7 +130,7 @@ namespace Game.Tests
                 game.Send("click btnStart");
                 game.WaitFor("HttpGetUrl  err: 503");
                 game.Send("click BtnOk");
-                string ui = ShowUntilGone(game, "ConfirmView");
+                string ui = game.ShowUntilGone("ConfirmView", 10);
                 Assert.Equal("维护服", DefaultServer(ui));
                 game.Send("click btnServerList");
                 Assert.Contains("btnServer3", game.Show());
@@ -203,12 +176,12 @@ namespace Game.Tests
                 game.Send("click btnSet");
                 Assert.Contains("MusicCheckBox", game.ShowUntil("SettingView"));
                 game.Send("click CloseBtn");
-                Assert.Contains("btnStart", ShowUntilGone(game, "SettingView"));
+                Assert.Contains("btnStart", game.ShowUntilGone("SettingView", 10));
 
                 game.Send("click btnRank");
                 Assert.Contains("lbltodaybest", game.ShowUntil("BestView"));
                 game.Send("click CloseBtn");
-                Assert.Contains("btnStart", ShowUntilGone(game, "BestView"));
+                Assert.Contains("btnStart", game.ShowUntilGone("BestView", 10));
             }
         }
 
