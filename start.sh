@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the game here: builds the host and the stand-in server, runs the server in the background, the host in the foreground.
-# Usage: ./start.sh [runMode] [< commands.txt]   console commands on stdin (DESIGN.md "Console"); runMode 0 develop, 1 4399, 2 SDK.
+# Usage: ./start.sh [runMode] [< commands.txt]   console commands on stdin (README.md "Start"); runMode 0 develop, 1 4399, 2 SDK.
 # Env: HTTP_PORT ACCOUNT_PORT GAME_PORT (default 0: free ports), UNITY_PLATFORM, UNITY_DATA_PATH, UNITY_PERSISTENT_PATH.
 # Server operator commands during a session: echo "kill" > .server.in   (its output: .server.log; a second session
 # at once gets .server.PID.in/.log, as printed at start)

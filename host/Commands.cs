@@ -1,4 +1,4 @@
-// The stand-in's touch screen and display: runs console command lines against the live scene (DESIGN.md "Console").
+// The stand-in's touch screen and display: runs console command lines against the live scene (README.md "Start").
 using System;
 using System.Collections.Generic;
 using System.Globalization;

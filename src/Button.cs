@@ -3,9 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's own NGUI button. NGUI's OnClick/OnPress messages on this object reach onClick and
-/// onPress with the button's GameObject. Unless set, the labels are the children named "Label"
-/// and "LabelClick" (without a "Label" child, the first UILabel below the button), looked up on
-/// first use; a child named "HighLight" is what SetHighLightState shows.
+/// onPress with the button's GameObject. The labels are the children named "Label" and
+/// "LabelClick" (without a "Label" child, the first UILabel below the button), looked up on first
+/// use; a child named "HighLight" is what SetHighLightState shows.
 /// </summary>
 public class Button : MonoBehaviour
 {
@@ -20,13 +20,11 @@ public class Button : MonoBehaviour
     public UILabel label
     {
         get { FindParts(); return _label; }
-        set { _label = value; }
     }
 
     public UILabel labelClick
     {
         get { FindParts(); return _labelClick; }
-        set { _labelClick = value; }
     }
 
     private void FindParts()
@@ -36,17 +34,11 @@ public class Button : MonoBehaviour
             return;
         }
         partsFound = true;
-        if (_label == null)
-        {
-            Transform t = transform.Find("Label");
-            UILabel[] labels = GetComponentsInChildren<UILabel>(true);
-            _label = t != null ? t.GetComponent<UILabel>() : (labels.Length > 0 ? labels[0] : null);
-        }
-        if (_labelClick == null)
-        {
-            Transform t = transform.Find("LabelClick");
-            _labelClick = t != null ? t.GetComponent<UILabel>() : null;
-        }
+        Transform t = transform.Find("Label");
+        UILabel[] labels = GetComponentsInChildren<UILabel>(true);
+        _label = t != null ? t.GetComponent<UILabel>() : (labels.Length > 0 ? labels[0] : null);
+        Transform tc = transform.Find("LabelClick");
+        _labelClick = tc != null ? tc.GetComponent<UILabel>() : null;
         Transform hl = transform.Find("HighLight");
         highLight = hl != null ? hl.gameObject : null;
     }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using Com.Data;
 using UnityEngine;
@@ -19,12 +18,6 @@ public static class SoundManager
 
     private static AudioSource musicSource;
     private static AudioSource soundSource;
-
-    /// <summary>
-    /// Audio bound to an entity, by entity id; released when the entity leaves or the map changes.
-    /// No code here binds audio to an entity yet, so this only holds what such code would add.
-    /// </summary>
-    private static Dictionary<uint, AudioSource> entityAudioDic = new Dictionary<uint, AudioSource>();
 
     public static void Init()
     {
@@ -70,29 +63,16 @@ public static class SoundManager
         }
     }
 
+    /// <summary>
+    /// Releases the audio of an entity that leaves (EntityLeave) or of all entities when the map
+    /// changes (RemoveEnityAudio). No code binds audio to an entity, so there is none to release.
+    /// </summary>
     public static void EntityLeave(uint id)
     {
-        AudioSource source;
-        if (entityAudioDic.TryGetValue(id, out source))
-        {
-            entityAudioDic.Remove(id);
-            if (source != null)
-            {
-                Object.Destroy(source);
-            }
-        }
     }
 
     public static void RemoveEnityAudio()
     {
-        foreach (AudioSource source in entityAudioDic.Values)
-        {
-            if (source != null)
-            {
-                Object.Destroy(source);
-            }
-        }
-        entityAudioDic.Clear();
     }
 
     /// <summary>

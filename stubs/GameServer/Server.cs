@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the server-list HTTP responder, the account server and the game
 // server (TCP + UDP). Every message mirrors the client's own reader or writer in src/Com/Net, field
-// for field (see /work/notes/PROTOCOL.md). It writes and reads the bytes itself.
+// for field. It writes and reads the bytes itself.
 using System;
 using System.Collections.Generic;
 using System.IO;

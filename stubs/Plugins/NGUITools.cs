@@ -3,11 +3,6 @@ using UnityEngine;
 
 public static class NGUITools
 {
-    public static void SetActive(GameObject go, bool state)
-    {
-        if (go != null) go.SetActive(state);
-    }
-
     public static void SetActive(Component c, bool state)
     {
         if (c != null) c.gameObject.SetActive(state);

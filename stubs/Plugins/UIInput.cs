@@ -1,9 +1,9 @@
-// Stand-in for NGUI's UIInput: a text field whose value is shown by its label (the first UILabel on or under it unless set).
+// Stand-in for NGUI's UIInput: a text field whose value is shown by its label (the first UILabel on or under it).
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
-    public UILabel label;
+    UILabel label;
     string mValue = "";
 
     public string value

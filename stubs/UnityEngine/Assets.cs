@@ -14,15 +14,12 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     public class Sprite : Object { }
 
-    public class AsyncOperation
-    {
-        public bool isDone => true;
-    }
+    // Loads here are done at once.
+    public class AsyncOperation { }
 
     public class AssetBundleRequest : AsyncOperation
     {
@@ -53,12 +50,11 @@ namespace UnityEngine
         readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         internal AssetBundle(string dir) { this.dir = dir; name = Path.GetFileName(dir.TrimEnd('/')); }
 
-        IEnumerable<Object> All() => Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+        IEnumerable<Object> Load(IEnumerable<string> files) => files.OrderBy(f => f, StringComparer.Ordinal)
             .Select(f => loaded.TryGetValue(f, out var o) ? o : loaded[f] = AssetFiles.Load(f)).Where(o => o != null);
-        IEnumerable<Object> Named(string assetName) => Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
-            .Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), Path.GetFileNameWithoutExtension(assetName), StringComparison.OrdinalIgnoreCase))
-            .OrderBy(f => f, StringComparer.Ordinal)
-            .Select(f => loaded.TryGetValue(f, out var o) ? o : loaded[f] = AssetFiles.Load(f)).Where(o => o != null);
+        IEnumerable<Object> All() => Load(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+        IEnumerable<Object> Named(string assetName) => Load(Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
+            .Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), Path.GetFileNameWithoutExtension(assetName), StringComparison.OrdinalIgnoreCase)));
 
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
@@ -92,8 +88,6 @@ namespace UnityEngine
         public byte[] bytes { get; private set; } = new byte[0];
         public string error { get; private set; }
         public bool isDone => done;
-        public float progress => done ? 1 : 0;
-        public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
         public AssetBundle assetBundle => bundle ?? (bundle = path != null && Directory.Exists(path) ? new AssetBundle(path) : null);
 
         public WWW(string url)
@@ -180,8 +174,7 @@ namespace UnityEngine
             {
                 case ".xml":
                 case ".txt":
-                    var bytes = File.ReadAllBytes(file);
-                    return new TextAsset { name = name, bytes = bytes, text = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF') };
+                    return new TextAsset { name = name, text = Encoding.UTF8.GetString(File.ReadAllBytes(file)).TrimStart('\uFEFF') };
                 case ".prefab": return Prefab.Load(file);
                 case ".png": return new Sprite { name = name };
                 case ".wav":

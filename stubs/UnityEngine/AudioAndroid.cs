@@ -5,15 +5,14 @@ namespace UnityEngine
 {
     public class AudioClip : Object { }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         bool playing;
         public AudioClip clip;
         public bool loop;
         public float volume = 1;
         public void Play() { playing = true; Debug.Log($"AudioSource.Play clip={clip?.name} loop={loop} volume={volume} on {name}"); }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) =>
-            Debug.Log($"AudioSource.PlayOneShot clip={clip?.name} loop=False volume={volume * volumeScale} on {name}");
+        public void PlayOneShot(AudioClip clip) => Debug.Log($"AudioSource.PlayOneShot clip={clip?.name} loop=False volume={volume} on {name}");
         public void Stop() { if (playing) Debug.Log($"AudioSource.Stop clip={clip?.name} on {name}"); playing = false; }
     }
 
@@ -21,23 +20,20 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         readonly string what;
-        public AndroidJavaObject(string className, params object[] args) : this(className, "new", args) { }
-        internal AndroidJavaObject(string what, string call, object[] args) { this.what = what; if (call != null) Log(call, args); }
+        internal AndroidJavaObject(string what) { this.what = what; }
         void Log(string call, object[] args) => Debug.Log($"Android {what}.{call}({string.Join(", ", (args ?? new object[0]).Select(a => a is bool[] b ? "[" + string.Join(",", b) + "]" : a?.ToString() ?? "null"))})");
         public void Call(string methodName, params object[] args) => Log(methodName, args);
-        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return default; }
         public void CallStatic(string methodName, params object[] args) => Log(methodName, args);
-        public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return default; }
         // A static object field (e.g. UnityPlayer.currentActivity) stands for that Java object.
         public T GetStatic<T>(string fieldName)
         {
             Log("GetStatic", new object[] { fieldName });
-            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(fieldName, null, null) : default;
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(fieldName) : default;
         }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className, null, null) { }
+        public AndroidJavaClass(string className) : base(className) { }
     }
 }

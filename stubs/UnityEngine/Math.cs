@@ -130,9 +130,8 @@ namespace UnityEngine
     public static class Random
     {
         static readonly System.Random rng = new System.Random();
-        // The upper bound is excluded for ints and included for floats, as in Unity.
+        // The upper bound is excluded, as in Unity.
         public static int Range(int min, int max) { lock (rng) return max <= min ? min : rng.Next(min, max); }
-        public static float Range(float min, float max) { lock (rng) return min + (float)rng.NextDouble() * (max - min); }
     }
 
     public static class LayerMask

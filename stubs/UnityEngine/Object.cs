@@ -1,4 +1,4 @@
-// Stand-in for Unity's object model: Object (null semantics, Destroy, Instantiate), Component, Behaviour, MonoBehaviour, GameObject, Transform.
+// Stand-in for Unity's object model: Object (null semantics, Destroy, Instantiate), Component, MonoBehaviour, GameObject, Transform.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,18 +24,9 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) { if (!Dead(obj)) StandIn.ScheduleDestroy(obj, t); }
         // Scenes are never unloaded here, so every object already outlives a scene change.
         public static void DontDestroyOnLoad(Object target) { }
-        public static Object Instantiate(Object original) => Clone(original);
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
-
-        static Object Clone(Object original)
-        {
-            if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject g) return Cloner.Copy(g, out _);
-            if (original is Component c) { Cloner.Copy(c.gameObject, out var map); return (Object)map[c]; }
-            var o = (Object)original.MemberwiseClone();
-            o.name = original.name + "(Clone)";
-            return o;
-        }
+        // The code only copies whole objects (prefabs and scene objects).
+        public static GameObject Instantiate(GameObject original) =>
+            Dead(original) ? throw new ArgumentException("The Object you want to instantiate is null.") : Cloner.Copy(original);
     }
 
     public class Component : Object
@@ -44,43 +35,19 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
     }
 
-    public class Behaviour : Component
-    {
-        internal bool on = true;
-        public bool enabled
-        {
-            get => on;
-            set
-            {
-                if (on == value) return;
-                on = value;
-                if (this is MonoBehaviour mb && mb.awoken && go.activeInHierarchy) StandIn.Call(mb, value ? "OnEnable" : "OnDisable");
-            }
-        }
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine) => StandIn.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => StandIn.StopCoroutines(this, routine);
-        public void StopCoroutine(IEnumerator routine) => StandIn.StopCoroutines(this, routine);
-        public void StopAllCoroutines() => StandIn.StopCoroutines(this, null);
         public void Invoke(string methodName, float time) => StandIn.AddInvoke(this, methodName, time, 0);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => StandIn.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => StandIn.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => StandIn.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => StandIn.IsInvoking(this, methodName);
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -110,7 +77,6 @@ namespace UnityEngine
             if (!template && c is MonoBehaviour mb) StandIn.behaviours.Add(mb);
         }
 
-        public bool activeSelf => self;
         internal bool ActiveChain => self && (transform.parent == null || transform.parent.go.ActiveChain);
         public bool activeInHierarchy => !template && !destroyed && ActiveChain;
 
@@ -133,7 +99,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -147,15 +112,15 @@ namespace UnityEngine
             foreach (var child in transform.children) child.go.Collect(list, includeInactive);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
             bool found = false;
             foreach (var mb in comps.OfType<MonoBehaviour>().ToList()) found |= StandIn.Call(mb, methodName, value, true);
-            if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
+            if (!found) Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform par;
@@ -219,7 +184,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string path) => Find(path);
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     // Instantiate: copies a hierarchy and its components' fields, pointing references inside it at the copies.
@@ -230,18 +194,17 @@ namespace UnityEngine
             public new bool Equals(object a, object b) => ReferenceEquals(a, b);
             public int GetHashCode(object o) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o);
         }
-        static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
+        static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(MonoBehaviour) };
 
-        public static GameObject Copy(GameObject src, out Dictionary<object, object> map)
+        public static GameObject Copy(GameObject src)
         {
-            map = new Dictionary<object, object>(new RefEq());
+            var map = new Dictionary<object, object>(new RefEq());
             var pairs = new List<(Component from, Component to)>();
             var made = new List<GameObject>();
             var root = Node(src, null, map, pairs, made);
             root.name = src.name + "(Clone)";
             foreach (var (from, to) in pairs)
             {
-                if (from is Behaviour b) ((Behaviour)to).on = b.on;
                 for (var t = from.GetType(); !engineBases.Contains(t); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))

@@ -3,19 +3,18 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     // Cameras are treated as orthographic (the game is 2D): orthographicSize is half the view height in world units.
-    public class Camera : Behaviour
+    public class Camera : Component
     {
-        float? aspectSet;
         public float orthographicSize = 5;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public float aspect { get => aspectSet ?? (float)Screen.width / Screen.height; set => aspectSet = value; }
+        public float aspect => (float)Screen.width / Screen.height;
 
-        // The first enabled, active camera tagged "MainCamera".
+        // The first active camera tagged "MainCamera".
         public static Camera main => StandIn.objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera")
-            .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+            .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -63,7 +62,6 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text;
-        public Color color = Color.white;
     }
 
     public class BoxCollider : Component
@@ -71,8 +69,5 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
     }
 
-    public class CircleCollider2D : Component
-    {
-        public float radius = 0.5f;
-    }
+    public class CircleCollider2D : Component { }
 }

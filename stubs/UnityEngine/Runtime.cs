@@ -10,11 +10,11 @@ using System.Threading;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, LeftControl = 306, Mouse0 = 323, Mouse1, Mouse2 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum KeyCode { Escape = 27, A = 97, D = 100, S = 115, W = 119, LeftControl = 306, Mouse0 = 323 }
+    public enum TouchPhase { Began }
+    public enum DeviceType { Handheld, Desktop }
 
     public struct Touch
     {
@@ -29,13 +29,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; private set; }
         internal static double suspended;   // seconds the app spent in the background (StandIn.Suspend)
         public static float realtimeSinceStartup => (float)(clock.Elapsed.TotalSeconds + suspended);
-        internal static void Advance(float realDelta) { deltaTime = realDelta * timeScale; time += deltaTime; frameCount++; }
+        internal static void Advance(float realDelta) { deltaTime = realDelta * timeScale; time += deltaTime; }
     }
 
-    // Keys and mouse buttons (KeyCode.Mouse0..2) are set by StandIn; each press or release takes effect at the next frame.
+    // Keys and the mouse button (KeyCode.Mouse0) are set by StandIn; each press or release takes effect at the next frame.
     public static class Input
     {
         static readonly object gate = new object();
@@ -211,7 +210,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void Save()
+        static void Save()
         {
             var lines = Values.Select(kv => (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Escape(kv.Key) + "\t"
                 + Escape(kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString()));

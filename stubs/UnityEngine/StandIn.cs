@@ -12,17 +12,9 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal object wait;
-        internal float until;
         internal bool done;
-    }
-
-    public sealed class WaitForSeconds
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     public static class StandIn
@@ -67,7 +59,7 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (co.owner.destroyed) co.done = true;
-                else if (Ready(co.wait, co.until)) Step(co);
+                else if (Ready(co.wait)) Step(co);
             }
             routines.RemoveAll(c => c.done);
             foreach (var mb in Live()) if (mb.started) Call(mb, "LateUpdate");
@@ -91,7 +83,7 @@ namespace UnityEngine
         }
 
         static IEnumerable<MonoBehaviour> Live() =>
-            behaviours.ToArray().Where(mb => !mb.destroyed && mb.awoken && mb.on && mb.go.activeInHierarchy);
+            behaviours.ToArray().Where(mb => !mb.destroyed && mb.awoken && mb.go.activeInHierarchy);
 
         internal static void Register(GameObject g) => objects.Add(g);
 
@@ -129,7 +121,7 @@ namespace UnityEngine
         {
             mb.awoken = true;
             Call(mb, "Awake");
-            if (!mb.destroyed && mb.on && mb.go.activeInHierarchy) Call(mb, "OnEnable");
+            if (!mb.destroyed && mb.go.activeInHierarchy) Call(mb, "OnEnable");
         }
 
         // A subtree became active (Awake on first activation, else OnEnable) or inactive (OnDisable, coroutines stop).
@@ -142,8 +134,8 @@ namespace UnityEngine
                 {
                     if (mb.destroyed) continue;
                     if (active && !mb.awoken) Wake(mb);
-                    else if (mb.awoken && mb.on) Call(mb, active ? "OnEnable" : "OnDisable");
-                    if (!active) StopCoroutines(mb, null);
+                    else if (mb.awoken) Call(mb, active ? "OnEnable" : "OnDisable");
+                    if (!active) StopCoroutines(mb);
                 }
                 foreach (var child in g.transform.children.ToList()) Visit(child.go, false);
             }
@@ -168,9 +160,9 @@ namespace UnityEngine
                 case Component c:
                     if (c is MonoBehaviour mb)
                     {
-                        if (mb.awoken && mb.on && mb.go.activeInHierarchy) Call(mb, "OnDisable");
+                        if (mb.awoken && mb.go.activeInHierarchy) Call(mb, "OnDisable");
                         if (mb.awoken) Call(mb, "OnDestroy");
-                        StopCoroutines(mb, null);
+                        StopCoroutines(mb);
                         behaviours.Remove(mb);
                     }
                     c.go.comps.Remove(c);
@@ -189,7 +181,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb)
                 {
                     if (mb.awoken) Call(mb, "OnDestroy");
-                    StopCoroutines(mb, null);
+                    StopCoroutines(mb);
                     behaviours.Remove(mb);
                 }
                 c.destroyed = true;
@@ -207,51 +199,36 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, root = routine };
-            co.stack.Push(routine);
+            var co = new Coroutine { owner = mb, routine = routine };
             routines.Add(co);
             Step(co);
             return co;
         }
 
-        static bool Ready(object wait, float until)
+        // A yielded Coroutine or WWW waits until it is done; anything else (null, an AsyncOperation, done at once) one frame.
+        static bool Ready(object wait)
         {
             switch (wait)
             {
-                case WaitForSeconds _: return Time.time >= until;
                 case Coroutine c: return c.done;
-                case AsyncOperation a: return a.isDone;
                 case WWW w: return w.isDone;
                 default: return true;
             }
         }
 
-        // Runs a coroutine to its next yield; a yielded IEnumerator runs nested at once.
+        // Runs a coroutine to its next yield.
         static void Step(Coroutine co)
         {
-            while (true)
-            {
-                var top = co.stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { co.done = true; Debug.LogException(e); return; }
-                if (!more)
-                {
-                    co.stack.Pop();
-                    if (co.stack.Count == 0) { co.done = true; return; }
-                    continue;
-                }
-                if (top.Current is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.wait = top.Current;
-                if (co.wait is WaitForSeconds w) co.until = Time.time + w.seconds;
-                return;
-            }
+            bool more;
+            try { more = co.routine.MoveNext(); }
+            catch (Exception e) { co.done = true; Debug.LogException(e); return; }
+            if (!more) co.done = true;
+            else co.wait = co.routine.Current;
         }
 
-        internal static void StopCoroutines(MonoBehaviour mb, object which)
+        internal static void StopCoroutines(MonoBehaviour mb)
         {
-            foreach (var co in routines)
-                if (ReferenceEquals(co.owner, mb) && (which == null || which == co || which == co.root)) co.done = true;
+            foreach (var co in routines) if (ReferenceEquals(co.owner, mb)) co.done = true;
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string name, float time, float rate) =>
@@ -261,8 +238,6 @@ namespace UnityEngine
         {
             foreach (var inv in invokes) if (ReferenceEquals(inv.mb, mb) && (name == null || inv.name == name)) inv.over = true;
         }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => !i.over && ReferenceEquals(i.mb, mb) && i.name == name);
 
         internal static void Quit() => QuitRequested = true;
 

@@ -189,7 +189,7 @@ namespace Game.Tests
                 {
                     int left = game.Received("game 1306 action action=22");
                     game.Send("click btnStart");
-                    game.ShowUntil("lblmass");
+                    game.ShowMatch();
                     game.Send("send driver " + answer);
                     string ui = game.ShowUntil("btnStart", 5);
                     Assert.DoesNotContain("lblmass", ui);
@@ -204,7 +204,7 @@ namespace Game.Tests
             using (var game = SdkGame())
             {
                 game.Send("click btnStart");
-                Assert.Contains("level5", game.ShowUntil("lblmass"));
+                Assert.Contains("level5", game.ShowMatch());
                 game.Send("send driver Batterychanged 50");
                 string ui = game.Show();
                 Assert.Contains("level3", ui);
@@ -216,7 +216,7 @@ namespace Game.Tests
                 Background(game, 301); // over 5 minutes: reconnect
                 game.ShowUntil("重连成功", 5);
                 Assert.Equal(2, game.Received("acct 1002"));
-                game.ShowUntil("lblmass");
+                game.ShowMatch();
                 Background(game, 1801); // over 30 minutes: back to the login view
                 ui = game.ShowUntil("btnStart", 5);
                 Assert.DoesNotContain("lblmass", ui);

@@ -150,7 +150,13 @@ namespace Game.Tests
             Assert.True(Server.WaitFor("udp 11 register", 10000), "no UDP registration");   // it follows the role data (1112): Start enters at once
             Send("type inputName " + name);
             Send("click btnStart");
-            return ShowUntil(ui => ui.Contains("lblTime \"0") && !ui.Contains("LoadingView"), "the match");   // the map loaded
+            return ShowMatch();
+        }
+
+        /// <summary>Polls `show` until MainView is up with its map loaded and no loading view over it.</summary>
+        public string ShowMatch()
+        {
+            return ShowUntil(ui => ui.Contains("lblTime \"0") && !ui.Contains("LoadingView"), "the match");
         }
 
         /// <summary>How many lines the server has received that contain text.</summary>

@@ -32,7 +32,7 @@ namespace Game.Tests
                 game.Send("click RankBtn");
                 game.ShowUntil("暂未开放");
                 game.Send("click BeyondBtn");
-                game.ShowUntil("lblmass");
+                game.ShowMatch();
                 Assert.Equal(2, game.Received("role action=4 idx=0 name=Bob"));
             }
         }

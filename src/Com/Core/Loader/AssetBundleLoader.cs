@@ -10,7 +10,7 @@ namespace Com.Core.Loader
     /// </summary>
     public class AssetBundleLoader
     {
-        public string filePath;
+        private readonly string filePath;
         public string fileName;
         public string assetName;
         public Type assetType;
