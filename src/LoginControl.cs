@@ -95,7 +95,8 @@ public class LoginControl : BaseControl<LoginControl>{
 
 
             // Set only by a reconnect that reached the account server; NetLinkFail clears it
-            // again, so only a full two-step reconnect counts as success here.
+            // again, and so does the success below, so only a full two-step reconnect counts as
+            // success here, once.
             if (isStepTwoReConnect) {
                 // Stops the per-second retry countdown started by NetTryReconnect before it can
                 // reach zero and show the failure dialog.

@@ -110,7 +110,7 @@ public class LoginView : BaseView<LoginView>
 
         btnSwitchUser.SetActive(Com.SDK.SDKConst.isSurportSwitchUser);
 
-        btnServices.SetActive(Com.SDK.SDKManager.fnRawPlatformId == Com.SDK.SDKConst.PLATFORM_4399);
+        btnServices.SetActive(Com.SDK.SDKManager.fnPlatformId == Com.SDK.SDKConst.PLATFORM_4399);
         btnServices.onClick += ClickBtnServices;
         btnSet.onClick += ClickBtnSet;
 		btnRank.onClick += ClickBtnRank;
