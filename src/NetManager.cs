@@ -15,9 +15,15 @@ public class NetManager : Singleton<NetManager>
 
     public NetStatus status { get { return _status; } }
 
-    public void AddCmd(int cmd, NetDataCallback callback) { Add(cmds, cmd, callback); }
+    public void AddCmd(int cmd, NetDataCallback callback)
+    {
+        Add(cmds, cmd, callback);
+    }
 
-    public void AddCmdUDP(int cmd, NetDataCallback callback) { Add(cmdsUDP, cmd, callback); }
+    public void AddCmdUDP(int cmd, NetDataCallback callback)
+    {
+        Add(cmdsUDP, cmd, callback);
+    }
 
     private static void Add(Dictionary<int, NetDataCallback> dic, int cmd, NetDataCallback callback)
     {
@@ -26,9 +32,15 @@ public class NetManager : Singleton<NetManager>
         dic[cmd] = old + callback;
     }
 
-    public void ReceiveNetData(INetData data) { Dispatch(cmds, data); }
+    public void ReceiveNetData(INetData data)
+    {
+        Dispatch(cmds, data);
+    }
 
-    public void ReceiveNetDataUDP(INetData data) { Dispatch(cmdsUDP, data); }
+    public void ReceiveNetDataUDP(INetData data)
+    {
+        Dispatch(cmdsUDP, data);
+    }
 
     /// <summary>Handlers run in registration order until one marks the message handled.</summary>
     private void Dispatch(Dictionary<int, NetDataCallback> dic, INetData data)
@@ -46,7 +58,10 @@ public class NetManager : Singleton<NetManager>
         }
     }
 
-    public void ReceiveNetStatus(NetStatus netStatus) { _status = netStatus; }
+    public void ReceiveNetStatus(NetStatus netStatus)
+    {
+        _status = netStatus;
+    }
 
     /// <summary>Each frame: reads TCP (retries the link when down), then the queued UDP messages.</summary>
     public void HandleSocket()

@@ -41,6 +41,7 @@ namespace GameServer
         string listFail;                          // null = list ok, "code" = code 0, "http" = HTTP 503
         readonly int[] listStates = { 0, 1, 2 };  // state of list entry 1..3 (operator `liststate ID STATE`)
         bool ticksOff;                            // operator `ticks off`: heartbeats go unanswered
+        bool refuseAll;                           // operator `refuse on`: the account server refuses every login
         volatile int lag;                         // operator `lag MS`: each received message waits that long first
         uint nextId = 100000, nextAccount = 10000;
         int nextSock = 1;
@@ -138,7 +139,7 @@ namespace GameServer
 
         // ---------------------------------------------------------------- operator commands
 
-        /// <summary>notice TEXT | kill | gameover RANK | drop [SECONDS] | ticks off|on | lag MS | listfail [http] | listok | liststate ID STATE. Returns what it did.</summary>
+        /// <summary>notice TEXT | kill | gameover RANK | drop [SECONDS] | ticks off|on | lag MS | refuse on|off | listfail [http] | listok | liststate ID STATE. Returns what it did.</summary>
         public string Command(string line)
         {
             string[] p = line.Trim().Split(new[] { ' ' }, 2);
@@ -182,6 +183,9 @@ namespace GameServer
                     case "ticks":
                         ticksOff = arg == "off";
                         return "heartbeats " + (ticksOff ? "unanswered" : "answered");
+                    case "refuse":
+                        refuseAll = arg == "on";
+                        return "logins " + (refuseAll ? "refused" : "accepted");
                     case "lag":
                         int ms;
                         if (!int.TryParse(arg, out ms) || ms < 0) return "usage: lag MS";
@@ -375,14 +379,14 @@ namespace GameServer
                 {
                     string name = r.Str(), pw = r.Str(), server = r.Str();
                     Log(w + " account account=" + name + " server=" + server);
-                    AccountLogin(s, name, pw, name);
+                    AccountLogin(s, name, pw);
                     break;
                 }
                 case 1002:
                 {
                     string server = r.FStr(), user = r.FStr(), uid = r.FStr(), ext = r.FStr();
                     Log(w + " assaccount server=" + server + " name=" + user + " uid=" + uid + " ext=" + ext);
-                    AccountLogin(s, string.IsNullOrEmpty(uid) ? user : uid, null, user);
+                    AccountLogin(s, string.IsNullOrEmpty(uid) ? user : uid, null);
                     break;
                 }
                 case 1101:
@@ -478,14 +482,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The account rule: a name starting with "refuse" is refused (idAccount 0). "guest" gets a new
-        /// account "guestN". A known name must bring the password it first came with (none for 1002).
+        /// The account rule: while the operator's `refuse on` holds, every login is refused (idAccount 0).
+        /// "guest" gets a new account "guestN". A known name must bring the password it first came with (none for 1002).
         /// </summary>
-        void AccountLogin(Session s, string name, string password, string shown)
+        void AccountLogin(Session s, string name, string password)
         {
             Account a = null;
             string why = null;
-            if (name.StartsWith("refuse", StringComparison.OrdinalIgnoreCase) || shown.StartsWith("refuse", StringComparison.OrdinalIgnoreCase))
+            if (refuseAll)
                 why = "account refused";
             else
             {

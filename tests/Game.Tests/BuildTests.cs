@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Com.Core.Loader;
 using Com.Data;
 using UnityEngine;
@@ -47,20 +46,16 @@ namespace Game.Tests
             uint repeat = TimerHeap.AddTimer(10, 20, () => fired.Add("repeat"));
             uint cancelled = TimerHeap.AddTimer(10, 0, () => fired.Add("cancelled"));
             TimerHeap.DelTimer(cancelled);
-            var clock = Stopwatch.StartNew();
-            while (clock.ElapsedMilliseconds < 120)
-            {
-                TimerHeap.Tick();
-            }
+            System.Threading.Thread.Sleep(100);
+            TimerHeap.Tick();   // one late tick: the repeat fires once for each interval missed
             TimerHeap.DelTimer(repeat);
             int repeats = fired.FindAll(f => f == "repeat").Count;
-            TimerHeap.Tick();
             System.Threading.Thread.Sleep(50);
             TimerHeap.Tick();
 
             Assert.Single(fired, "once");
             Assert.DoesNotContain("cancelled", fired);
-            Assert.InRange(repeats, 4, 6);
+            Assert.True(repeats >= 5, "due at 10, 30, 50, 70 and 90 ms, fired " + repeats);
             Assert.Equal(repeats, fired.FindAll(f => f == "repeat").Count);
         }
     }

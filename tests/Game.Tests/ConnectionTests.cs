@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -28,15 +27,9 @@ namespace Game.Tests
                 game.Server.Command("ticks off");
                 Assert.True(Delay(game.ShowUntil(Unstable, 10)) >= 2000); // the third tick finds two unanswered
                 int ticks = Ticks(game);
-                game.Send("wait 2.2"); // the notice closes after 2 s
-                game.Show();
-                var clock = Stopwatch.StartNew();
-                while (clock.Elapsed.TotalSeconds < 3)
-                {
-                    Assert.DoesNotContain(Unstable, game.Show()); // still unanswered, but not again within 10 s
-                    game.Send("wait 0.2");
-                }
-                Assert.InRange(Ticks(game) - ticks, 2, 3);
+                game.ShowUntilGone(Unstable, 5); // the notice closes after 2 s
+                // Still unanswered, but not again within 10 s: three more ticks (at most 6 s) go out without it.
+                game.ShowUntil(ui => { Assert.DoesNotContain(Unstable, ui); return Ticks(game) >= ticks + 3; }, "three more heartbeats", 15);
             }
         }
 
@@ -50,7 +43,8 @@ namespace Game.Tests
                 game.Server.Command("drop 8");
                 game.ShowUntil(Reconnecting, 8);
                 game.ShowUntil(Countdown, 6);
-                game.ShowUntil("重连成功", 8);
+                game.Eventually(() => game.Received("acct 1001") == 2, 15, "no second login at the account server");
+                game.ShowUntil("重连成功", 5); // up for 2 s once the game server's link is back
                 game.Eventually(() => game.Received("game 1111") == 2, 5, "no new match entered"); // logged in again, back in a match
                 Assert.Equal(2, game.Received("acct 1001"));
                 Assert.Equal(2, game.Received("game 1101"));
@@ -84,6 +78,8 @@ namespace Game.Tests
                 game.Server.Command("drop 60");
                 string ui = game.ShowUntil("无法连接到服务器", 15);
                 Assert.DoesNotContain("ConfirmView", ui);
+                Assert.DoesNotContain("WaitingView", ui);
+                Assert.Contains("btnStart", ui);
                 Assert.DoesNotContain(Reconnecting, ui);
                 Assert.False(File.Exists(Path.Combine(game.Persistent, "outlog.txt"))); // develop mode writes no log file
             }
@@ -103,20 +99,23 @@ namespace Game.Tests
                 game.Send("send driver ReceiveFuncSupport 6=0");
                 Press(game, "Escape");
                 game.ShowUntil(QuitDialog);
+                game.Send("wait 0.5"); // a heartbeat sent before the dialog has arrived
+                game.Show();
                 int ticks = Ticks(game);
                 game.Send("wait 3");
                 game.Show();
                 Assert.Equal(ticks, Ticks(game)); // the game stands still: no heartbeat
                 game.Send("click BtnCancel");
-                game.Eventually(() => Ticks(game) > ticks, 4, "no heartbeat after Cancel");
+                game.Eventually(() => Ticks(game) > ticks, 8, "no heartbeat after Cancel");
 
                 Press(game, "Escape");
                 game.ShowUntil(QuitDialog);
                 game.Send("click BtnSure");
                 game.WaitFor("currentActivity.SDKBeforeQuitGame()");
-                Assert.False(Ended(game));
+                game.Show();
+                Assert.False(game.Exited(1));
                 game.Send("send driver SdkExitComplete");
-                Assert.True(Ended(game));
+                Assert.True(game.Exited(10));
             }
         }
 
@@ -162,7 +161,7 @@ namespace Game.Tests
                 game.Send("send driver NetWorkError");
                 game.ShowUntil("网络链接错误", 5);
                 game.Send("click BtnOk");
-                Assert.True(Ended(game));
+                Assert.True(game.Exited(10));
             }
         }
 
@@ -176,7 +175,7 @@ namespace Game.Tests
                 game.Send("send driver ReceiveProcessInfo 0|com.BaMenShenQi.app");
                 game.ShowUntil("检测到作弊软件运行", 5);
                 game.Send("click BtnOk");
-                Assert.True(Ended(game));
+                Assert.True(game.Exited(10));
             }
         }
 
@@ -193,7 +192,7 @@ namespace Game.Tests
                     game.Send("send driver " + answer);
                     string ui = game.ShowUntil("btnStart", 5);
                     Assert.DoesNotContain("lblmass", ui);
-                    game.Eventually(() => game.Received("game 1306 action action=22") == left + 1, 3, "the match was not left (1306 quit)");
+                    game.Eventually(() => game.Received("game 1306 action action=22") == left + 1, 5, "the match was not left (1306 quit)");
                 }
             }
         }
@@ -214,15 +213,33 @@ namespace Game.Tests
                 Assert.DoesNotContain(Reconnecting, game.Show());
                 game.Server.Command("lag 400");
                 Background(game, 301); // over 5 minutes: reconnect
-                game.ShowUntil("重连成功", 5);
-                Assert.Equal(2, game.Received("acct 1002"));
+                game.Eventually(() => game.Received("acct 1002") == 2, 10, "no second login at the account server");
+                game.ShowUntil("重连成功", 5); // up for 2 s once the game server's link is back
                 game.ShowMatch();
+                game.Eventually(() => game.Received("game 1111") == 2, 10, "the match was not entered again");
+                game.Server.Command("lag 0");
                 Background(game, 1801); // over 30 minutes: back to the login view
                 ui = game.ShowUntil("btnStart", 5);
                 Assert.DoesNotContain("lblmass", ui);
-                game.Eventually(() => game.Received("acct 1002") == 3, 5, "no new login from the login view");
-                game.Send("wait 0.3");
+                game.Eventually(() => game.Received("game 1101") == 3, 10, "no new login from the login view");
+                game.Send("wait 0.1"); // a reconnect's notice would be up by now: 30 ms after the game server's link, for 2 s
                 Assert.DoesNotContain("重连成功", game.Show()); // an ordinary login, no longer a reconnect
+                Assert.Equal(3, game.Received("acct 1002"));
+            }
+        }
+
+        [Fact]
+        public void TheServicesButtonShowsOnlyOnThe4399PlatformAndOpensItsQQServices()
+        {
+            using (var game = PlatformGame("5"))
+            {
+                Assert.DoesNotContain("btnServices", game.Login());
+            }
+            using (var game = PlatformGame("1"))
+            {
+                Assert.Contains("btnServices", game.Login());
+                game.Send("click btnServices");
+                game.WaitFor("currentActivity.SDKOpenQQServices()");
             }
         }
 
@@ -263,6 +280,16 @@ namespace Game.Tests
             return game;
         }
 
+        /// <summary>Android in the 4399 mode, its SDK started with that platform id (the first field of FnSdkInitSuccess), logged in by the SDK.</summary>
+        static GameSession PlatformGame(string platformId)
+        {
+            var game = new GameSession(runMode: 1, platform: "Android");
+            game.Send("send driver FnSdkInitSuccess " + platformId + "$tag$dev1$brand$model");
+            game.WaitFor("game start:load asset finish");
+            game.Send("send driver LoginComplete a$b$c");
+            return game;
+        }
+
         static void Press(GameSession game, string key)
         {
             game.Send("key " + key + " down");
@@ -282,19 +309,5 @@ namespace Game.Tests
 
         /// <summary>The heartbeat delay that the FPS text shows ("延时：avg/delay").</summary>
         static int Delay(string ui) => int.Parse(Regex.Match(ui, "延时：\\d+/(\\d+)").Groups[1].Value);
-
-        static bool Ended(GameSession game)
-        {
-            try
-            {
-                game.Send("wait 0.013");
-                game.WaitFor("> wait 0.013", 3);
-                return false;
-            }
-            catch (Xunit.Sdk.XunitException)
-            {
-                return true;
-            }
-        }
     }
 }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -157,6 +158,24 @@ namespace Game.Tests
         public string ShowMatch()
         {
             return ShowUntil(ui => ui.Contains("lblTime \"0") && !ui.Contains("LoadingView"), "the match");
+        }
+
+        /// <summary>UDP registrations the game has logged: one (more when an answer came late) for each game-server login that went through.</summary>
+        public int Registrations()
+        {
+            return Regex.Matches(Output, "注册成功").Count;
+        }
+
+        /// <summary>Waits until a game-server login has gone through since `before` registrations were logged.</summary>
+        public void Registered(int before)
+        {
+            Eventually(() => Registrations() > before, 40, "no login went through after registration " + before);
+        }
+
+        /// <summary>Whether the game has quit within that time.</summary>
+        public bool Exited(double seconds)
+        {
+            return process.WaitForExit((int)(seconds * 1000));
         }
 
         /// <summary>How many lines the server has received that contain text.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -61,9 +62,11 @@ namespace Game.Tests
                 game.Login();
                 game.Logged("UDP recv MsgSocket");
                 game.Send("type inputName Bob");
+                var clock = Stopwatch.StartNew();
                 game.Send("click btnStart");
-                game.ShowUntil("游戏资源正在加载");
-                string ui = game.ShowUntil(u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_"), "the match");
+                game.WaitFor("Application.LoadLevelAsync(110001)");   // the map's scene, behind the loading view
+                string ui = game.ShowUntil(u => u.Contains("MainView") && !u.Contains("LoadingView") && u.Contains("world myself_")
+                    && u.Contains("world light__Light_# x200") && u.Contains("lblTime \"0"), "the match with all that the server sent");
 
                 Assert.Matches("world myself_140001_\\d+ \"Bob\"", ui);
                 Assert.Equal(4, Regex.Matches(ui, "world player_140001_\\d+ \"").Count);   // what the server sent: 4 others,
@@ -75,14 +78,14 @@ namespace Game.Tests
                 Assert.Contains("lblmass \"质量:10\"", ui);
 
                 int left = Seconds(ui);
-                Assert.InRange(left, 290, 300);
+                Assert.InRange(left, 299 - (int)clock.Elapsed.TotalSeconds, 300);   // the server's 300 s, counted down from the entry
                 game.Send("click BtnChat");
                 game.Send("type InputChat #open_debug");
                 game.Send("click BtnChat");
                 game.Send("wait 1.2");
                 ui = game.Show();
                 Assert.Matches("LblDebug \"\\[89f64f\\]\\d+ms\\[-\\]\"", ui);   // the ping
-                Assert.InRange(Seconds(ui), left - 4, left - 1);   // counting down
+                Assert.InRange(left - Seconds(ui), 1, (int)clock.Elapsed.TotalSeconds + 1);   // counting down, a second a second
             }
         }
 
@@ -112,47 +115,23 @@ namespace Game.Tests
         [Fact]
         public void ARefusedAccountEndsInTheNoticeAndTheLoginScreenStaysUsable()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "ballgame-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string key = UnityEngine.Application.dataPath;   // the game keys its PlayerPrefs by its data path
-            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.txt"), "s\t" + key + ":Account\trefuseMe\ns\t" + key + ":AccountPW\tpw\n");
-            try
-            {
-                using (var game = new GameSession(persistent: dir))
-                {
-                    game.Login();
-                    Got(game, "acct 1001 account account=refuseMe");
-                    string ui = game.ShowUntil(CannotConnect, 15);   // the refused account retried for 5 s, then given up
-                    Assert.DoesNotContain("WaitingView", ui);
-                    Assert.DoesNotContain(game.Server.Received, l => l.StartsWith("game "));
-
-                    int tries = game.Received("account=refuseMe");
-                    game.Send("click btnStart");   // Start tries again
-                    game.ShowUntil("WaitingView");
-                    Assert.True(SpinWait.SpinUntil(() => game.Received("account=refuseMe") > tries, 5000));
-                }
-            }
-            finally
-            {
-                try { Directory.Delete(dir, true); } catch (IOException) { }
-            }
-        }
-
-        [Fact]
-        public void AnUnreachableServerShowsTheNotice()
-        {
             var server = new GameServer.Server();
             server.Start();
-            server.Command("drop 60");   // the account and game servers refuse connects; the server list still answers
+            server.Command("refuse on");   // the account server refuses every login
             try
             {
                 using (var game = new GameSession(server: server))
                 {
                     game.Login();
-                    string ui = game.ShowUntil(CannotConnect, 15);
+                    Got(game, "acct 1001 account account=guest");
+                    string ui = game.ShowUntil(CannotConnect, 15);   // the refused account retried for 5 s, then given up
                     Assert.DoesNotContain("WaitingView", ui);
-                    Assert.Contains("btnStart", ui);
-                    Assert.DoesNotContain(server.Received, l => l.StartsWith("acct ") || l.StartsWith("game "));
+                    Assert.DoesNotContain(game.Server.Received, l => l.StartsWith("game "));
+
+                    int tries = game.Received("acct 1001");
+                    game.Send("click btnStart");   // Start tries again
+                    game.ShowUntil("WaitingView");
+                    Assert.True(SpinWait.SpinUntil(() => game.Received("acct 1001") > tries, 5000));
                 }
             }
             finally
@@ -168,14 +147,17 @@ namespace Game.Tests
             {
                 game.Login();
                 game.Logged("UDP recv MsgSocket，注册成功");
+                game.Send("wait 0.5");   // a registration sent before the answer came has arrived
+                game.Show();
+                int registrations = game.Received("udp 11 register");
                 game.Send("wait 1.5");   // five periods of RegisterSocket (0.3 s)
                 game.Show();
-                Assert.Equal(1, game.Received("udp 11 register"));
+                Assert.Equal(registrations, game.Received("udp 11 register"));
                 Got(game, "udp 12 echo");
-                int echoes = game.Received("udp 12 echo");
-                game.Send("wait 2.1");   // one heartbeat period
-                game.Show();
-                Assert.InRange(game.Received("udp 12 echo") - echoes, 1, 2);
+                int echoes = game.Received("udp 12 echo"), ticks = game.Received("game 1309");
+                game.Eventually(() => game.Received("udp 12 echo") >= echoes + 2, 10, "the echoes stopped");
+                // one echo with each heartbeat (2 s), either of the two counts maybe a message behind the other
+                Assert.InRange(game.Received("udp 12 echo") - echoes, game.Received("game 1309") - ticks - 2, game.Received("game 1309") - ticks + 2);
             }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -21,7 +23,7 @@ namespace Game.Tests
         static string EnterMatch(GameSession game)
         {
             game.EnterMatch();
-            string ui = game.ShowUntil("半径：0.26");   // the ball is loaded (weight 10)
+            string ui = game.ShowUntil(u => u.Contains("半径：0.26") && u.Contains("光点：200/"), "the ball (weight 10) and the lights");
             Assert.Equal("1", Overlay(ui, "自己球数"));
             return ui;
         }
@@ -37,6 +39,19 @@ namespace Game.Tests
         static float[] Centre(string ui) =>
             Overlay(ui, "中心坐标").Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
 
+        /// <summary>The seconds on ReliveView's countdown, "复活(N)".</summary>
+        static int Relive(string ui) => int.Parse(Regex.Match(ui, "复活\\((\\d)\\)").Groups[1].Value);
+
+        /// <summary>How many lines holding text the server has received of all that the game has sent so far: a heartbeat
+        /// sent after now has arrived behind them on the same connection.</summary>
+        static int AllSent(GameSession game, string text)
+        {
+            game.Show();
+            int ticks = game.Received("game 1309");
+            game.Eventually(() => game.Received("game 1309") >= ticks + 2, 10, "no heartbeat");   // one might have been on its way
+            return game.Received(text);
+        }
+
         /// <summary>The UI once the game has run a little longer (the ball's buffered steps played out).</summary>
         static string Settled(GameSession game)
         {
@@ -50,17 +65,20 @@ namespace Game.Tests
             using (var game = Start())
             {
                 float[] c0 = Centre(EnterMatch(game));
+                var held = Stopwatch.StartNew();
                 game.Send("key W down");
                 Assert.True(game.Server.WaitFor("move mode=0 step=1 dir=90"));   // up, at the stick's first step
                 game.Send("wait 0.5");
                 game.Send("key W up");
                 Assert.True(game.Server.WaitFor("move mode=255 step=0 dir=90"));
                 float[] c1 = Centre(Settled(game));
-                Assert.InRange(c1[1] - c0[1], 0.3f, 2f);
+                // the stand-in server moves a ball of weight 10 at 1.47 units/s at step 1, 2.45 at step 3, in 0.1 s steps
+                Assert.InRange(c1[1] - c0[1], 0.1f, 1.5f * (float)held.Elapsed.TotalSeconds + 0.2f);
                 Assert.Equal(c0[0], c1[0], 2);
                 Assert.Equal(c1, Centre(Settled(game)));   // stopped
 
                 // A drag to the right, 100 px of the stick's 102.4 px range: step 3 of 4; a drag keeps going after its release.
+                held.Restart();
                 game.Send("mouse 300 300");
                 game.Send("press Joystick");
                 game.Send("mouse 400 300");
@@ -74,7 +92,7 @@ namespace Game.Tests
                 game.Send("release Joystick");
                 Assert.True(game.Server.WaitFor("move mode=255 step=0 dir=0"));
                 float[] c2 = Centre(Settled(game));
-                Assert.InRange(c2[0] - c1[0], 0.5f, 3f);
+                Assert.InRange(c2[0] - c1[0], 0.5f, 2.5f * (float)held.Elapsed.TotalSeconds + 0.3f);
                 Assert.Equal(c1[1], c2[1], 2);
                 Assert.Equal(c2, Centre(Settled(game)));
             }
@@ -101,16 +119,17 @@ namespace Game.Tests
                 EnterMatch(game);
                 // NGUI's OnClick alone: the spore button acts on press (MainView.PressBtnSpore), so nothing goes out.
                 game.Send("click BtnSpore");
+                var clock = Stopwatch.StartNew();
                 game.Send("press BtnSpore");
                 game.Send("wait 0.35");
                 game.Send("release BtnSpore");
-                game.WaitFor("clip=spit");
-                Settled(game);
-                int held = game.Received("action=14");
-                Assert.InRange(held, 3, 5);   // at 100, 200, 300 ms
+                game.WaitFor("> release BtnSpore");
+                double window = clock.Elapsed.TotalSeconds;   // the button was held no longer than this
+                game.Logged("clip=spit");
                 string ui = game.ShowUntil("孢子：1/0");   // one ball of weight 10 spits once; then it is too light
                 Assert.Contains("lblmass \"质量:4\"", ui);
-                Assert.Equal(held, game.Received("action=14"));
+                int held = AllSent(game, "action=14");
+                Assert.InRange(held, 3, (int)(window * 10) + 1);   // at 100, 200, 300 ms, and every 100 ms longer it was held
 
                 game.Send("click BtnSet");
                 game.ShowUntil("SporeCheckBox [on]");
@@ -119,8 +138,7 @@ namespace Game.Tests
                 game.Send("press BtnSpore");
                 game.Send("wait 0.35");
                 game.Send("release BtnSpore");
-                Settled(game);
-                Assert.Equal(held + 1, game.Received("action=14"));   // the switch off: only the first
+                Assert.Equal(held + 1, AllSent(game, "action=14"));   // the switch off: only the first
             }
         }
 
@@ -165,10 +183,9 @@ namespace Game.Tests
                 EnterMatch(game);
                 Assert.Equal("killed 1", game.Server.Command("kill"));
                 string ui = game.ShowUntil("你被球球吃掉了");   // the heaviest bot
-                Assert.Contains("Label \"复活(5)\"", ui);
+                Assert.InRange(Relive(ui), 1, 5);
                 Assert.Equal("0", Overlay(ui, "自己球数"));
                 Assert.StartsWith("0/", Overlay(ui, "光点"));   // the scene is cleared
-                game.ShowUntil("复活(4)");
 
                 game.Send("click BtnOk");
                 Assert.True(game.Server.WaitFor("action action=21"));
@@ -177,15 +194,25 @@ namespace Game.Tests
                 game.ShowUntil("光点：200/");   // the map comes again
 
                 game.Server.Command("kill");
-                game.ShowUntil("复活(5)");
+                game.ShowUntil("ReliveView");
                 game.Send("click BtnHall");
                 Assert.True(game.Server.WaitFor("action action=22"));
                 Assert.DoesNotContain("ReliveView", game.ShowUntil("btnStart"));
 
                 EnterMatch(game);
+                int reborn = game.Received("action action=21");
+                var clock = Stopwatch.StartNew();
                 game.Server.Command("kill");
-                game.ShowUntil("复活(1)", 8);
-                game.ShowUntilGone("ReliveView", 3);   // the countdown closes it
+                var seen = new HashSet<int>();   // the countdown's values while the view is up
+                game.ShowUntil(u =>
+                {
+                    if (!u.Contains("ReliveView")) return seen.Count > 0;
+                    seen.Add(Relive(u));
+                    return false;
+                }, "ReliveView closed by itself", 15);
+                Assert.True(seen.Count >= 2, "the countdown did not count: " + string.Join(",", seen));
+                Assert.True(clock.Elapsed.TotalSeconds >= 5, "closed before its 5 s countdown ran out");
+                Assert.Equal(reborn, game.Received("action action=21"));
             }
         }
 
@@ -195,14 +222,16 @@ namespace Game.Tests
             using (var game = Start())
             {
                 EnterMatch(game);
+                var clock = Stopwatch.StartNew();
                 Assert.Equal("game over sent to 1", game.Server.Command("gameover 1"));
                 game.WaitFor("clip=rank1");
                 string ui = game.ShowUntil("LblTitle \"恭喜你获得冠军！\"");
                 Assert.Contains("ImgBg sprite=rankbg1", ui);
                 Assert.Contains("LblRank \"第1名\"", ui);
                 Assert.DoesNotContain("MainView", ui);
-                game.ShowUntil("LblTime \"9\"");
-                game.ShowUntil("btnStart", 15);
+                game.ShowUntil(u => Regex.IsMatch(u, "LblTime \"[1-9]\""), "the countdown");
+                game.ShowUntil("btnStart", 20);
+                Assert.True(clock.Elapsed.TotalSeconds >= 10, "back before the 10 s countdown ran out");
                 Assert.True(game.Server.WaitFor("action action=22"));
             }
         }

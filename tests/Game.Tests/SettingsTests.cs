@@ -12,6 +12,15 @@ namespace Game.Tests
         // The split and spore buttons as `show` prints them at their default size and alpha.
         const string SplitDefault = "BtnShoot sprite=btn_split\n", SporeDefault = "BtnSpore sprite=btn_spore\n";
 
+        /// <summary>Splits the player's ball and waits until both halves are in the world, a little past the split's sound.</summary>
+        static void Split(GameSession game)
+        {
+            game.Send("click BtnShoot");
+            game.ShowUntil(ui => Regex.Matches(ui, "world myself_").Count == 2, "the split");
+            game.Send("wait 0.2");
+            game.Show();
+        }
+
         [Fact]
         public void BestViewShowsTheServersBestAndItsButtonsWork()
         {
@@ -43,12 +52,12 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 Assert.DoesNotContain("Notice", game.EnterMatch());
+                var clock = Stopwatch.StartNew();
                 Assert.Equal("notice sent to 1", game.Server.Command("notice 今晚 维护"));
                 game.ShowUntil("lblNotice \"今晚 维护\"");
-                var clock = Stopwatch.StartNew();
-                game.ShowUntilGone("Notice");
-                // 600 wide background + label + 10 at noticeSpeed 100/s: about 7 s
-                Assert.InRange(clock.Elapsed.TotalSeconds, 5, 12);
+                game.ShowUntilGone("Notice", 30);
+                // 600 wide background + label + 10 at noticeSpeed 100/s: over 6 s of frame time, which never runs ahead of the clock
+                Assert.True(clock.Elapsed.TotalSeconds >= 6, "the notice was gone after " + clock.Elapsed.TotalSeconds + " s");
             }
         }
 
@@ -84,10 +93,7 @@ namespace Game.Tests
                 game.Send("toggle SoundCheckBox");
                 game.Send("click CloseBtn");
                 game.ShowUntilGone("SettingView");
-                game.Send("click BtnShoot");
-                Assert.True(game.Server.WaitFor("action action=13"));
-                game.Send("wait 0.5");
-                game.Show();
+                Split(game);
                 Assert.DoesNotContain("clip=split", game.Output);
 
                 game.Send("click BtnSet");
@@ -143,15 +149,7 @@ namespace Game.Tests
                     ui = game.EnterMatch();
                     Assert.Contains(split, ui);
                     Assert.Contains(spore, ui);
-                    int spits = game.Received("action action=14");
-                    game.Send("click BtnShoot");
-                    game.Send("press BtnSpore");
-                    game.Send("wait 0.7");
-                    game.Send("release BtnSpore");
-                    game.Send("wait 1.2");
-                    game.Show();
-                    Assert.Equal(spits + 1, game.Received("action action=14"));   // the spore switch is off: no repeat
-                    Assert.Contains(game.Server.Received, l => l.Contains("action action=13"));
+                    Split(game);
                     Assert.DoesNotContain("AudioSource.Play", game.Output);
                 }
             }

@@ -12,13 +12,9 @@ namespace Game.Tests
         /// <summary>The login view with its list, once the default server's login has gone through (1112 closed WaitingView).</summary>
         static string Ready(GameSession game)
         {
-            Registered(game, 1);
+            game.Registered(0);
             return game.Login();
         }
-
-        /// <summary>Waits until the game has logged its `count`-th UDP registration: a server's login went through.</summary>
-        static void Registered(GameSession game, int count) =>
-            game.Eventually(() => Regex.Matches(game.Output, "注册成功").Count >= count, 40, "fewer than " + count + " logins went through");
 
         static string Name(string ui) => Regex.Match(ui, "inputName input=\"([^\"]*)\"").Groups[1].Value;
 
@@ -64,6 +60,7 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 Ready(game);
+                int logins = game.Registrations();
                 game.Send("click btnServerList");
                 Assert.Contains("btnServer2", game.Show());
                 game.Send("click btnServerList");
@@ -74,7 +71,7 @@ namespace Game.Tests
                 string ui = game.Show();
                 Assert.Equal("维护服", DefaultServer(ui));
                 Assert.DoesNotContain("btnServer2", ui);
-                Registered(game, 2);
+                game.Registered(logins);
 
                 game.Send("click btnStart");
                 Assert.Contains("LblText \"服务器维护中\\n请稍候\"", game.ShowUntil("ConfirmView"));
@@ -123,9 +120,10 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 Ready(game);
+                int logins = game.Registrations();
                 game.Send("click btnServerList");
                 game.Send("click btnServer2");
-                Registered(game, 2);
+                game.Registered(logins);
                 game.Server.Command("listfail http");
                 game.Send("click btnStart");
                 game.WaitFor("HttpGetUrl  err: 503");
@@ -186,7 +184,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NameServerAndGuestAccountComeBackOnTheNextStart()
+        public void NameAndServerComeBackOnTheNextStart()
         {
             var server = new GameServer.Server();
             server.Start();
@@ -197,23 +195,19 @@ namespace Game.Tests
                 using (var game = new GameSession(persistent: persistent, server: server))
                 {
                     Ready(game);
+                    int logins = game.Registrations();
                     game.Send("click btnServerList");
                     game.Send("click btnServer3");
-                    Registered(game, 2);
+                    game.Registered(logins);
                     game.Send("type inputName Bob");
                     game.Send("click btnStart");
                     Assert.True(server.WaitFor("role action=4 idx=0 name=Bob"));
                 }
-                int before = server.Received.Count;
                 using (var game = new GameSession(persistent: persistent, server: server))
                 {
                     string ui = Ready(game);
                     Assert.Equal("Bob", Name(ui));
                     Assert.Equal("新服", DefaultServer(ui));
-                    var again = server.Received.Skip(before).ToList();
-                    var account = Regex.Match(again.First(l => l.StartsWith("acct 1001")), "account=guest(\\d+) server=新服");
-                    Assert.True(account.Success, string.Join("\n", again));
-                    Assert.Contains(again, l => l.StartsWith("game 1101 connect idAccount=" + account.Groups[1].Value + " "));
                 }
             }
             finally

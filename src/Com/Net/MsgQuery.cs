@@ -7,9 +7,15 @@ namespace Com.Net
         public const int QUERY_BEST = 1;            // answered by 1121
         public const int QUERY_MAP_LEFT_TIME = 2;   // answered by 1322
 
-        public static void Send_QueryBest() { Send(QUERY_BEST); }
+        public static void Send_QueryBest()
+        {
+            Send(QUERY_BEST);
+        }
 
-        public static void Send_QueryMapLeftTime() { Send(QUERY_MAP_LEFT_TIME); }
+        public static void Send_QueryMapLeftTime()
+        {
+            Send(QUERY_MAP_LEFT_TIME);
+        }
 
         private static void Send(int type)
         {
