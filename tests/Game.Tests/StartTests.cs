@@ -78,6 +78,7 @@ namespace Game.Tests
                 Received(game, "http GET", 2);
                 game.Send("click BtnOk");
                 game.ShowUntilGone("ConfirmView", 10);
+                game.ShowUntil(u => DefaultServer(u) == "一服", "the reloaded list, which re-opens the login at the default");
 
                 game.Send("click btnServerList");
                 game.Send("click btnServer3");
