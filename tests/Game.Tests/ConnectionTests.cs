@@ -22,7 +22,7 @@ namespace Game.Tests
                 Assert.Matches("LblDebug \"\\S*\\d+ms", game.ShowUntil("帧数：")); // the FPS text and the ping
                 game.Server.Command("lag 300");
                 game.Eventually(() => Delay(game.Show()) >= 300, 5, "no late answer measured");
-                Assert.InRange(Delay(game.Show()), 300, 999);
+                Assert.InRange(Delay(game.Show()), 300, 1999); // each answer measured on its own, within the 2 s period
 
                 game.Server.Command("ticks off");
                 Assert.True(Delay(game.ShowUntil(Unstable, 10)) >= 2000); // the third tick finds two unanswered

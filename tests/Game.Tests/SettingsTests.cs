@@ -42,7 +42,7 @@ namespace Game.Tests
                 game.ShowUntil("暂未开放");
                 game.Send("click BeyondBtn");
                 game.ShowMatch();
-                Assert.Equal(2, game.Received("role action=4 idx=0 name=Bob"));
+                game.Eventually(() => game.Received("role action=4 idx=0 name=Bob") == 2, 5, "no second role select");
             }
         }
 
