@@ -158,7 +158,8 @@ namespace Game.Tests
                 int echoes = game.Received("udp 12 echo"), ticks = game.Received("game 1309");
                 game.Eventually(() => game.Received("udp 12 echo") >= echoes + 2, 10, "the echoes stopped");
                 // one echo with each heartbeat (2 s), either of the two counts maybe a message behind the other
-                Assert.InRange(game.Received("udp 12 echo") - echoes, game.Received("game 1309") - ticks - 2, game.Received("game 1309") - ticks + 2);
+                int heartbeats = game.Received("game 1309") - ticks;
+                Assert.InRange(game.Received("udp 12 echo") - echoes, heartbeats - 2, heartbeats + 2);
             }
         }
 
