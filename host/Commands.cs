@@ -113,14 +113,15 @@ namespace Host
         }
 
         /// <summary>Then the game world (the scene's other active root objects: balls, thorns, lights): each one with a
-        /// name board as `world NAME "board text"`, the rest counted by kind (digits as #), e.g. `world light__Light_# x200`.</summary>
+        /// name board as `world NAME "board text"` (the player's ball with its arrow's turn, `arrow=DEGREES`), the rest counted by kind (digits as #), e.g. `world light__Light_# x200`.</summary>
         static void ShowWorld()
         {
             var kinds = new List<string>();
             foreach (var r in StandIn.RootObjects.Where(r => r.activeInHierarchy && !Active(r.transform).Any(g => g.name == "uiroot")))
             {
                 var board = r.GetComponentsInChildren<TextMesh>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
-                if (board != null) Out.WriteLine("world " + r.name + " \"" + Esc(board) + "\"");
+                var arrow = Active(r.transform).FirstOrDefault(g => g.name.EndsWith("_arrow"));
+                if (board != null) Out.WriteLine("world " + r.name + " \"" + Esc(board) + "\"" + (arrow == null ? "" : " arrow=" + Turn(arrow.transform.localRotation)));
                 else kinds.Add(Regex.Replace(r.name, "[0-9]+", "#"));
             }
             foreach (var k in kinds.GroupBy(k => k)) Out.WriteLine("world " + k.Key + " x" + k.Count());
@@ -143,7 +144,7 @@ namespace Host
             if (sl != null) sb.Append(" value=").Append(sl.value.ToString("0.##", Inv));
             var i = g.GetComponent<UIInput>();
             if (i != null) sb.Append(" input=\"").Append(Esc(i.value)).Append('"');
-            var w = g.GetComponent<UIWidget>();
+            var w = g.GetComponent<UIRect>();
             if (w != null && w.alpha < 1f) sb.Append(" alpha=").Append(w.alpha.ToString("0.##", Inv));
             Vector3 sc = t.localScale, at = t.localPosition; // a scaled widget: its scale and place
             if (sc != Vector3.one) sb.Append(" scale=").Append(sc.x == sc.y && sc.y == sc.z ? F(sc.x) : F(sc.x) + "," + F(sc.y) + "," + F(sc.z))
@@ -151,6 +152,9 @@ namespace Host
             Out.WriteLine(sb.ToString());
             for (int c = 0; c < t.childCount; c++) Show(t.GetChild(c), depth + 1);
         }
+
+        /// <summary>The turn about z of a flat object's rotation, in whole degrees from 0 to 359.</summary>
+        static int Turn(Quaternion q) => ((int)Math.Round(2 * Math.Atan2(q.z, q.w) * 180 / Math.PI) + 360) % 360;
 
         static string Esc(string s) => (s ?? "").Replace("\n", "\\n");
         static string F(float v) => v.ToString("0.##", Inv);

@@ -42,8 +42,8 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
     public virtual bool isFullUI { get { return false; } }
 
     /// <summary>
-    /// While a mutex view is open, ViewManager.isOpenMutexUI blocks ShowView on every view,
-    /// including this one.
+    /// While a mutex view is open, ViewManager.isOpenMutexUI blocks ShowView on every other
+    /// mutex view.
     /// </summary>
     public virtual bool isMutexUI { get { return false; } }
 
@@ -238,9 +238,13 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
     /// </summary>
     protected virtual void LoadViewCallback(GameObject prefab)
     {
-        // A failed load leaves isLoaded true, so later opens will not retry the load.
+        // A failed load is forgotten, so a later open tries the load again.
         if (prefab == null)
+        {
+            this.isLoaded = false;
+            this.isOpened = false;
             return;
+        }
 
         // The parent is chosen by viewType; the panel is expected on the prefab root, otherwise
         // the alpha write below throws.
@@ -271,7 +275,7 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
     void ShowView(float alphaDuration = 0)
     {
         //当有互斥界面打开时，便不再创建界面
-        if ((ViewManager.isOpenMutexUI == true) || (this.isMutexUI == true))
+        if ((ViewManager.isOpenMutexUI == true) && (this.isMutexUI == true))
             return;
 
         //当窗口已经打开，并且是普通窗口则不管理
@@ -282,6 +286,8 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
 
         // Marked open before loading so repeat calls during an async load return early.
         this.isOpened = true;
+        if (isMutexUI)
+            ViewManager.isOpenMutexUI = true;
         if (gameObject == null)
         {
             LoadView(false);
@@ -339,6 +345,8 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
             // Unloads now-unreferenced assets so a destroyed view does not keep its textures in
             // memory.
             Resources.UnloadUnusedAssets();
+            // The next load fills the name map from the new object.
+            m_name2transform.Clear();
 
             this.isLoaded = false;
         }

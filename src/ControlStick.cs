@@ -324,9 +324,10 @@ public class ControlStick : MonoBehaviour
 				+ ((float)((this.curKeyCode & ControlStick.responseKeys[KeyCode.A]) >> 2)) * new Vector2(-1, 0)
 				+ ((float)((this.curKeyCode & ControlStick.responseKeys[KeyCode.D]) >> 3)) * new Vector2(1, 0);
 			
+			// Two perpendicular keys give the diagonal between them, at unit length.
 			if (direction.x != 0 && direction.y != 0) {
-				direction.x = (Mathf.Sqrt(2) / 2) * (direction.x + direction.y);
-				direction.y = (Mathf.Sqrt(2) / 2) * (-direction.x + direction.y);
+				direction.x = (Mathf.Sqrt(2) / 2) * direction.x;
+				direction.y = (Mathf.Sqrt(2) / 2) * direction.y;
 				direction = direction.normalized;
 			}
             World.myself.UpdateStickFace(EntityUtils.GetEulerAngle(new Vector2(direction.x, -direction.y)));

@@ -20,6 +20,18 @@ public static class EventDispatcher
         AddListener(eventType, handler);
     }
 
+    public static void RemoveEventListener(string eventType, Action handler)
+    {
+        lock (listeners)
+        {
+            Delegate old;
+            if (listeners.TryGetValue(eventType, out old))
+            {
+                listeners[eventType] = Delegate.Remove(old, handler);
+            }
+        }
+    }
+
     public static void TriggerEvent(string eventType)
     {
         Action handler = GetListener(eventType) as Action;

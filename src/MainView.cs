@@ -513,8 +513,8 @@ public class MainView : BaseView<MainView>
 			byte amount = 10;
 			if (sArray.Length > 1)
 			{
-				// byte.Parse throws on text that is not a number or is outside 0 to 255.
-				amount = byte.Parse(sArray[1]);
+				// Text that is not a number from 0 to 255 gives 0.
+				byte.TryParse(sArray[1], out amount);
 			}
 		}
 	}

@@ -109,10 +109,9 @@ public class NotifyView : BaseView<NotifyView>
 				flowTime = 0;
 				ShowFlowText(flowQueue.Dequeue());
 			}
-			else
+			else if (isShowFlow)
 			{
-				// This branch runs on every frame once the time has passed and the queue is empty,
-				// so TweenAlpha.Begin is called again and again.
+				// Once per message: a fade begun again on every frame would never get anywhere.
 				HideFlow();
 			}
 		}
@@ -134,8 +133,10 @@ public class NotifyView : BaseView<NotifyView>
 	{
 		if (tweenAlpha != null)
 		{
-			// A fade that is still running is reset so a new message shows at full opacity.
+			// A fade that is still running is reset and stopped so a new message shows at full
+			// opacity.
 			tweenAlpha.ResetToBeginning();
+			tweenAlpha.enabled = false;
 		}
 		goFlowPanel.alpha = 1;
 		isShowFlow = true;

@@ -65,6 +65,12 @@ public class OutLog : MonoBehaviour {
 		}
 	}
 
+	private void OnDestroy () {
+		if (writer != null) {
+			writer.Close ();
+		}
+	}
+
 	/// <summary>
 	/// 初始化输出文件
 	/// </summary>

@@ -309,7 +309,7 @@ public class SettingView : BaseView<SettingView>
 
     /// <summary>
     /// panelIndex 0 shows the game tab; any other value shows the operation tab. The reset button
-    /// appears only on the operation tab.
+    /// appears only on the operation tab. The selected tab's button is lit and shows its LabelClick.
     /// </summary>
     private void updatePanel()
     {
@@ -318,8 +318,8 @@ public class SettingView : BaseView<SettingView>
         btnReset.SetActive(panelIndex != 0);
 
         btnGameSet.SetHighLightState(panelIndex == 0);
-        btnGameSet.label.gameObject.SetActive(panelIndex == 0);
-        btnGameSet.labelClick.gameObject.SetActive(panelIndex != 0);
+        btnGameSet.label.gameObject.SetActive(panelIndex != 0);
+        btnGameSet.labelClick.gameObject.SetActive(panelIndex == 0);
 
         btnOperSet.SetHighLightState(panelIndex != 0);
         btnOperSet.label.gameObject.SetActive(panelIndex == 0);

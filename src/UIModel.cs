@@ -40,7 +40,10 @@ public class UIModel : MonoBehaviour
         else
         {
             GameObject go = CreateUIEffect(effectId, viewpos);
-            effectDic[effectId] = go;
+            if (go != null)
+            {
+                effectDic[effectId] = go;
+            }
         }
         
     }

@@ -11,11 +11,11 @@ public abstract class UITweener : MonoBehaviour
     float mLast;
     bool mPlaying;
 
-    // Rewinds to the start value and stops; a later Begin plays it again.
+    // Rewinds to the start value; an enabled tween plays on from there.
     public void ResetToBeginning()
     {
         mFactor = 0f;
-        mPlaying = false;
+        mLast = Time.realtimeSinceStartup;
         Sample(0f);
     }
 
@@ -61,6 +61,7 @@ public abstract class UITweener : MonoBehaviour
         tw.mFactor = 0f;
         tw.mLast = Time.realtimeSinceStartup;
         tw.mPlaying = true;
+        tw.enabled = true;
         return tw;
     }
 

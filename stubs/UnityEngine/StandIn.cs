@@ -46,7 +46,7 @@ namespace UnityEngine
             Input.BeginFrame();
             Debug.Flush();
             foreach (var mb in Live()) if (!mb.started) { mb.started = true; Call(mb, "Start"); }
-            foreach (var mb in Live()) if (mb.started) Call(mb, "Update");
+            foreach (var mb in Live()) if (mb.started && mb.enabled) Call(mb, "Update");
             foreach (var inv in invokes.ToArray())
             {
                 if (inv.over || inv.mb.destroyed) { inv.over = true; continue; }

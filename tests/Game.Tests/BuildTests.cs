@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The config tables and the timers that every job rests on, run in this process.
+    // The config tables, the timers and the byte order of the messages that every job rests on, run in this process.
     public class BuildTests
     {
         class Runner : MonoBehaviour { }
@@ -57,6 +57,20 @@ namespace Game.Tests
             Assert.DoesNotContain("cancelled", fired);
             Assert.True(repeats >= 5, "due at 10, 30, 50, 70 and 90 ms, fired " + repeats);
             Assert.Equal(repeats, fired.FindAll(f => f == "repeat").Count);
+        }
+
+        [Fact]
+        public void NumbersTurnIntoLittleEndianBytesAsTheReadersTakeThem()
+        {
+            Assert.Equal(new byte[] { 0x04, 0x03 }, Com.Net.NetUtils.Number2Bytes(0x01020304, 2));
+            Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }, Com.Net.NetUtils.Number2Bytes(-1, 4));
+            Assert.Equal(new byte[] { 0x00, 0xFF, 0xFF }, Com.Net.NetUtils.Number2Bytes(-256, 3));
+
+            var data = new System.IO.MemoryStream();
+            const ulong big = 0xFEDCBA9876543211UL;   // past 2^53: a double would lose the low bits
+            Com.Net.NetUtils.WriteULong(data, big);
+            data.Position = 0;
+            Assert.Equal(big, Com.Net.NetUtils.ReadULong(data));
         }
     }
 }

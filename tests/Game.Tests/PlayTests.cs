@@ -75,7 +75,9 @@ namespace Game.Tests
                 // the stand-in server moves a ball of weight 10 at 1.47 units/s at step 1, 2.45 at step 3, in 0.1 s steps
                 Assert.InRange(c1[1] - c0[1], 0.1f, 1.5f * (float)held.Elapsed.TotalSeconds + 0.2f);
                 Assert.Equal(c0[0], c1[0], 2);
-                Assert.Equal(c1, Centre(Settled(game)));   // stopped
+                string ui = Settled(game);
+                Assert.Equal(c1, Centre(ui));   // stopped
+                Assert.Matches("world myself_\\S+ \"Bob\" arrow=90\n", ui);   // the arrow turned all the way to the face
 
                 // A drag to the right, 100 px of the stick's 102.4 px range: step 3 of 4; a drag keeps going after its release.
                 held.Restart();
@@ -95,6 +97,11 @@ namespace Game.Tests
                 Assert.InRange(c2[0] - c1[0], 0.5f, 2.5f * (float)held.Elapsed.TotalSeconds + 0.3f);
                 Assert.Equal(c1[1], c2[1], 2);
                 Assert.Equal(c2, Centre(Settled(game)));
+
+                // two keys at once: the diagonal between them
+                game.Send("key W down");
+                game.Send("key D down");
+                Assert.True(game.Server.WaitFor("dir=45"));
             }
         }
 

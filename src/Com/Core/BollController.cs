@@ -237,9 +237,9 @@ namespace Com.Core
         {
             if (slowFaceSpeed != 0 && snake.arrow != null)
             {
-                // Truncated to int, so a step under one degree in a frame is lost and a very small
-                // gap may advance slowly.
-                lastFace += (int)(slowFaceSpeed * Time.deltaTime);
+                // Whole degrees, at least one a frame, so a small gap still closes.
+                int step = (int)(slowFaceSpeed * Time.deltaTime);
+                lastFace += step != 0 ? step : (slowFaceSpeed > 0 ? 1 : -1);
                 if (slowFaceSpeed > 0 && lastFace >= slowTargetFace)
                 {
                     lastFace = slowTargetFace;

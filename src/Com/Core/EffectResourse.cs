@@ -71,10 +71,17 @@ namespace Com.Core
             {
                 if (AppStart.UseAssetbundle)
                 {
-                    // Only one callback per effect is stored, so a second request before the
-                    // bundle finishes throws on the duplicate key.
-                    callBackPool.Add(effect, callback);
-                    AssetManager.Instance.LoadAndCacheSharedAsset(effectB, LoadEffectFinish);
+                    // A second request before the bundle finishes joins the first one's callback
+                    // and does not load the bundle again.
+                    if (callBackPool.ContainsKey(effect))
+                    {
+                        callBackPool[effect] += callback;
+                    }
+                    else
+                    {
+                        callBackPool.Add(effect, callback);
+                        AssetManager.Instance.LoadAndCacheSharedAsset(effectB, LoadEffectFinish);
+                    }
                 }
                 else
                 {

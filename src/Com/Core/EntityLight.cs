@@ -115,7 +115,10 @@ namespace Com.Core
                 scale = radius / cfg.radius;
             }
             headSpriteRenderer = GameObject.transform.GetComponent<SpriteRenderer>();
-            headSpriteRenderer.sprite = LightPools.GetSprite(cfg.spriteName);
+            if (cfg != null)
+            {
+                headSpriteRenderer.sprite = LightPools.GetSprite(cfg.spriteName);
+            }
             headSpriteRenderer.sortingOrder = (int)(radius * 100);
         }
 

@@ -33,10 +33,14 @@ namespace Com.Core
                 LoadingView.Instance.LoadFinish(1);
             }
 
-            // The arrow survives model reloads; it is loaded only once.
+            // The arrow survives model reloads; it is loaded only once and moves to the new model.
             if (arrow == null)
             {
                 LoadArrowRes();
+            }
+            else
+            {
+                arrow.transform.parent = GameObject.transform;
             }
         }
 

@@ -42,6 +42,12 @@ namespace Com.Core
             }
         }
 
+        void OnDestroy()
+        {
+            EventDispatcher.RemoveEventListener(UIEvent.OpenFullUI, EventOpenFullUI);
+            EventDispatcher.RemoveEventListener(UIEvent.CloseFullUI, EventCloseFullUI);
+        }
+
         void EventOpenFullUI()
         {
             gameObject.SetActive(false);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using UnityEngine;
 using Com.He;
@@ -126,11 +127,11 @@ namespace Com.Net
 
 		/// <summary>
 		/// A first connect retries every 0.5 s within retryMaxTime seconds. With canRetry false,
-		/// failures are not retried.
+		/// failures are not retried: the first one raises NetLinkFail.
 		/// </summary>
 		public void StartConnect(string ip, int port, bool canRetry = true, float retryMaxTime = 10f) {
-			canConnect = canRetry;
-			tryConnectMaxTime = retryMaxTime;
+			canConnect = true;
+			tryConnectMaxTime = canRetry ? retryMaxTime : 0;
 			tryConnectEachTime = 0.5f;
 			Connect(ip, port);
 		}
@@ -200,8 +201,9 @@ namespace Com.Net
 					else {
 						tcpClient.ReceiveBufferSize = 1024 * 100;
 					}
-					// A fresh socket matching the resolved address family replaces the one
-					// TcpClient made, so IPv6 addresses can connect too.
+					// A fresh socket matching the resolved address family replaces (and closes)
+					// the one TcpClient made, so IPv6 addresses can connect too.
+					tcpClient.Client.Close();
 					tcpClient.Client = new Socket(ipObj.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 					tcpClient.Client.ReceiveBufferSize = 1024 * 100;
 					tcpClient.BeginConnect(_ip, port, ConnectCallBack, this);
@@ -249,6 +251,7 @@ namespace Com.Net
 
 				iPEndPointUDP = new IPEndPoint(ipObj, _port);
 				udpClient = new UdpClient();
+				udpClient.Client.Close();
 				udpClient.Client = new Socket(ipObj.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 				udpClient.Client.ReceiveBufferSize = 1024 * 100;
 				// Registers this UDP socket with the server only when a registration id is already
@@ -270,6 +273,7 @@ namespace Com.Net
         /// interval. Once the overall budget reaches zero it closes everything and raises
         /// NetLinkFail with the reconnect flag.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]   // the connect callback's thread and Update's retry take turns
         protected void RetryConnect()
         {
 			if (!canConnect) {
@@ -426,7 +430,6 @@ namespace Com.Net
 		{
 			NetSocket obj = asyncresult.AsyncState as NetSocket;
 			try{
-				obj.isConneting = false;
 				if(obj.tcpClient != null && obj.tcpClient.Client != null && obj.tcpClient.Client.Connected)
 				{
 					isStopSend = false;
@@ -438,15 +441,19 @@ namespace Com.Net
 						dataList.Clear();	// 清空发送队列
 					}
 					obj.setNetStatus(NetStatus.LinkOk);
+					// Still connecting until now, so the main thread's Update does not connect again.
+					obj.isConneting = false;
 					OutLog.Important("game start:connected to server "+obj.ip+","+status+",try num="+obj.tryConnectNum);
                     EventDispatcher.TriggerEvent<bool>(NetEvent.NetLinkOk, isReconnect);
 					isReconnect = false;
 					obj.tryConnectNum = 0;
 				}else{
+					obj.isConneting = false;
 					OutLog.Important("game start:connect to server "+obj.ip+" fail,try num="+obj.tryConnectNum);
 					obj.RetryConnect();
 				}
 			}catch(Exception e){
+				obj.isConneting = false;
 				OutLog.Important("game start:connect to server "+obj.ip+" error,try num="+obj.tryConnectNum+",error="+e.Message);
 				obj.RetryConnect();
 			}
@@ -547,7 +554,8 @@ namespace Com.Net
 			}
 
 			if (IsConnected()) {
-				while (IsConnected() && tcpClient.Client.Available >= 4) {
+				// A header is read with a whole shortest message (4 bytes) there, a body once all of it is.
+				while (IsConnected() && tcpClient.Client.Available >= (msgLen > 0 ? msgLen : 4)) {
 					if (msgLen == 0) {
 						tcpClient.Client.Receive(headBuffer);
 
@@ -664,9 +672,9 @@ namespace Com.Net
 						msgLenUDP -= 2;
 
 						int cmd = NetUtils.Byte2Int16(udpData, readPos + 8 + 2);
-						// Commands below 1000 are taken regardless of order. Others must carry a
-						// sequence newer than the last accepted one, so late or repeated packets
-						// only raise the error count.
+						// Commands below 1000 are taken regardless of order, and an older one leaves
+						// the last accepted sequence where it is. Others must carry a sequence newer
+						// than that, so late or repeated packets only raise the error count.
 						if (cmd < 1000 || udpHead.dwSequence > udpSequenceRcv) {
 							msgReceCountUDP ++;
 							bodyBufferUDP = new byte[msgLenUDP];
@@ -674,7 +682,7 @@ namespace Com.Net
 							// example, a size field of 20 copies 18 bytes, and the read position
 							// moves on by 8 + 20 = 28.
 							Array.Copy (udpData, readPos + 8 + 2, bodyBufferUDP, 0, msgLenUDP);
-							udpSequenceRcv = udpHead.dwSequence;
+							udpSequenceRcv = Math.Max(udpSequenceRcv, udpHead.dwSequence);
 							NetData msg = new NetData(bodyBufferUDP);
 							// Echo replies are handled right here on the receive thread.
 							// Everything else waits in the queue for UpdateUDP on the main thread.

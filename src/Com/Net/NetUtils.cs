@@ -78,10 +78,11 @@ namespace Com.Net
             for (short index = 0; index < len; index++)
             {
                 // For a negative src the C# remainder is negative, but masking with 0xFF still
-                // gives the two's complement byte, so -1 gives 0xFF in every position.
+                // gives the two's complement byte, and the arithmetic shift keeps the sign, so -1
+                // gives 0xFF in every position.
                 Int32 temp = src % 256;
                 bytes[index] = (byte)(temp & 0xFF);
-                src /= 256;
+                src >>= 8;
             }
             return bytes;
         }
@@ -352,10 +353,8 @@ namespace Com.Net
             byte[] bytes = new byte[8];
             for(int i = 0; i < 8; i++)
             {
-                // Each byte is the value divided by 256^i and cast down to a byte, so every
-                // position is meant to hold the next higher 8 bits. The division goes through
-                // double, which keeps only 53 bits of precision.
-                bytes[i] = (byte)((double)tmpvalue / System.Math.Pow(256, (double)i));
+                // Each byte holds the next higher 8 bits, low byte first.
+                bytes[i] = (byte)(tmpvalue >> (8 * i));
             }
             data.Write(bytes, 0, 8);
         }
