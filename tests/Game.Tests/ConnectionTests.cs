@@ -159,8 +159,8 @@ namespace Game.Tests
                 game.Send("send driver CheckVersionFailure");
                 game.WaitFor("currentActivity.SDKActivityBeforeLoginLog()", 5);
                 game.ShowUntil("LblFlowText \"版本检测失败\"", 5);
-                // shown for 2 s, then it fades out over 1 s; a message that comes meanwhile shows at full opacity
-                game.ShowUntil(ui => Regex.IsMatch(ui, "\n *Flow alpha=0\\.[1-8]"), "the flow message fading");
+                // shown for 2 s, then it fades out over 1 s; a message that comes meanwhile (or after it) shows at full opacity
+                game.ShowUntil(ui => Regex.IsMatch(ui, "\n *Flow alpha=0\\.[1-8]") || !ui.Contains("LblFlowText"), "the flow message fading");
                 game.Send("send driver CheckVersionFailure");
                 game.ShowUntil(ui => Regex.IsMatch(ui, "\n *Flow\n.*\n *LblFlowText \"版本检测失败\"\n"), "the second flow message at full opacity", 5);
                 game.ShowUntilGone("LblFlowText", 10);
