@@ -42,7 +42,7 @@ namespace UnityEngine
     public class MonoBehaviour : Component
     {
         internal bool awoken, started;
-        public bool enabled = true;   // a disabled behaviour gets no Update
+        public bool enabled = true;   // a disabled behaviour gets no Update or LateUpdate
         public Coroutine StartCoroutine(IEnumerator routine) => StandIn.StartCoroutine(this, routine);
         public void Invoke(string methodName, float time) => StandIn.AddInvoke(this, methodName, time, 0);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => StandIn.AddInvoke(this, methodName, time, repeatRate);

@@ -62,7 +62,7 @@ namespace UnityEngine
                 else if (Ready(co.wait)) Step(co);
             }
             routines.RemoveAll(c => c.done);
-            foreach (var mb in Live()) if (mb.started) Call(mb, "LateUpdate");
+            foreach (var mb in Live()) if (mb.started && mb.enabled) Call(mb, "LateUpdate");
             var due = doomed.Where(d => d.at <= Time.time).ToList();
             doomed.RemoveAll(d => d.at <= Time.time);
             foreach (var d in due) DestroyNow(d.obj);

@@ -110,13 +110,10 @@ namespace Com.Core
             GameObject.layer = LayerMask.NameToLayer("Light");
 
             Pos(X, Y);
-            if (cfg != null)
-            {
-                scale = radius / cfg.radius;
-            }
             headSpriteRenderer = GameObject.transform.GetComponent<SpriteRenderer>();
             if (cfg != null)
             {
+                scale = radius / cfg.radius;
                 headSpriteRenderer.sprite = LightPools.GetSprite(cfg.spriteName);
             }
             headSpriteRenderer.sortingOrder = (int)(radius * 100);
