@@ -9,12 +9,3 @@ public enum ViewLayer
 	TopUI = 8,
 	MessageUI = 16
 }
-
-public enum ViewType
-{
-	/// <summary>
-	/// NormalView is 0, the default.
-	/// </summary>
-	NormalView,
-	MainView
-}
