@@ -120,8 +120,8 @@ public static class EntityUtils
     {
         RaycastHit hit = new RaycastHit();
 
-        // Casts straight down from y=1000 to y=-1000; layer mask 512 hits only layer 9.
-        bool isHit = Physics.Linecast(new Vector3(point.x, 1000, point.z), new Vector3(point.x, -1000, point.z), out hit, 512);
+        // Casts straight down from y=1000 to y=-1000; the Terrain mask hits only the Terrain layer.
+        bool isHit = Physics.Linecast(new Vector3(point.x, 1000, point.z), new Vector3(point.x, -1000, point.z), out hit, (int)GameLayermask.Terrain);
 
         if (isHit)
         {

@@ -12,20 +12,20 @@ public class FightControl : BaseControl<FightControl> {
 		base.NetListener ();
 
 		//地图数据
-		NetManager.Instance.AddCmd (1321, MsgMapInfo.Get_MsgMapInfo);
-		NetManager.Instance.AddCmd (1333, MsgRoleAtrrib.Get_MsgRoleAttri);
-		NetManager.Instance.AddCmd (1331, MsgPlayer.Get_MsgPlayer);
-		NetManager.Instance.AddCmd (1302, MsgMoveEx.Get_MsgMoveEx);
-		NetManager.Instance.AddCmd (1332, MsgMonster.Get_MsgMonster);
-		NetManager.Instance.AddCmd (1312, (data) => {
+		NetManager.Instance.AddCmd (NetworkDef.MSG_MAPINFO, MsgMapInfo.Get_MsgMapInfo);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_ROLEATTRIB, MsgRoleAtrrib.Get_MsgRoleAttri);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_PLAYER, MsgPlayer.Get_MsgPlayer);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_MOVE_EX, MsgMoveEx.Get_MsgMoveEx);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_MONSTER, MsgMonster.Get_MsgMonster);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_TALK, (data) => {
 		});
-		NetManager.Instance.AddCmd (1322, MsgDataArray.Get_MsgDataArray);
-		NetManager.Instance.AddCmd (1334, MsgLdList.Get_MsgIdList);
-		NetManager.Instance.AddCmd (1335, MsgLightPoint.Get_MsgLightList);
-		NetManager.Instance.AddCmd (1341, MsgGameOrder.Get_MsgGameOrder);
-		NetManager.Instance.AddCmd (1313, MsgNotify.Get_MsgNotify);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_DATAARRAY, MsgDataArray.Get_MsgDataArray);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_ID_LIST, MsgLdList.Get_MsgIdList);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_LIGHTPOINTS, MsgLightPoint.Get_MsgLightList);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_GAMEORDER, MsgGameOrder.Get_MsgGameOrder);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_NOTIFY, MsgNotify.Get_MsgNotify);
 
-		NetManager.Instance.AddCmdUDP (11, MsgSocket.Get_MsgSocket_UDP);
-		NetManager.Instance.AddCmdUDP (1302, MsgMoveEx.Get_MsgMoveEx);
+		NetManager.Instance.AddCmdUDP (NetUDPDef.INNERMSG_SOCKET, MsgSocket.Get_MsgSocket_UDP);
+		NetManager.Instance.AddCmdUDP (NetworkDef.MSG_MOVE_EX, MsgMoveEx.Get_MsgMoveEx);
 	}
 }

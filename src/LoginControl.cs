@@ -22,28 +22,28 @@ public class LoginControl : BaseControl<LoginControl>{
 		base.NetListener ();
 
 		// 账号验证
-		NetManager.Instance.AddCmd (1001, MsgAccount.Get_MsgAccount);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_ACCOUNT, MsgAccount.Get_MsgAccount);
 
 		// 请求角色信息
-		NetManager.Instance.AddCmd (1003, MsgConnectEx.Get_MsgConnectEx);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_CONNECT_EX, MsgConnectEx.Get_MsgConnectEx);
 
 		// 请求搭档信息
-		NetManager.Instance.AddCmd (1112, MsgRoleInfo.Get_MsgRole);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_ROLEINFO, MsgRoleInfo.Get_MsgRole);
 
 		// 请求战力信息
-		NetManager.Instance.AddCmd (1330, MsgUserInfo.Get_MsgUserInfo);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_USERINFO, MsgUserInfo.Get_MsgUserInfo);
 
 		// 请求动作信息
-		NetManager.Instance.AddCmd (1306, MsgAction.Get_MsgAction);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_ACTION, MsgAction.Get_MsgAction);
 
 		// 排行榜
-		NetManager.Instance.AddCmd (1121, MsgBestInfo.Get_MsgBestInfo);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_BESTINFO, MsgBestInfo.Get_MsgBestInfo);
 		
 		// 心跳包
-		NetManager.Instance.AddCmd (1309, MsgTick.Get_MsgTick);
+		NetManager.Instance.AddCmd (NetworkDef.MSG_TICK, MsgTick.Get_MsgTick);
 
 		// 网络
-		NetManager.Instance.AddCmd (11, MsgSocket.Get_MsgSocket);
+		NetManager.Instance.AddCmd (NetUDPDef.INNERMSG_SOCKET, MsgSocket.Get_MsgSocket);
 
         EventDispatcher.AddEventListener<bool>(NetEvent.NetLinkOk, NetLinkOk);
         EventDispatcher.AddEventListener<bool>(NetEvent.NetLinkFail, NetLinkFail);
@@ -65,7 +65,7 @@ public class LoginControl : BaseControl<LoginControl>{
 
             World.DebugInfo("Send_Account");
 
-            if (AppStart.RunMode == 2)
+            if (AppStart.RunMode == AppStart.RunSDKLorreLin)
             {
 
                 MsgAccount.Send_AssAccount(LoginModel.Instance.serverName, LoginModel.Instance.fnsdkuname, LoginModel.Instance.fnsdkuid, LoginModel.Instance.fnsdkext);

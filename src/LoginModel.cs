@@ -310,7 +310,7 @@ public class LoginModel : BaseModel<LoginModel>
 		_signStr = "dsadasdasd";
 		suid = "fnuid0008";
 		_verifyToken = "dasdasddddd";
-        if (AppStart.RunMode == 2)
+        if (AppStart.RunMode == AppStart.RunSDKLorreLin)
         {
             platform = getPlatformTag(Com.SDK.SDKManager.fnPlatformId);
         }

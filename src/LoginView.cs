@@ -281,7 +281,7 @@ public class LoginView : BaseView<LoginView>
         
 
 		//如果为单机则由用户输入的账号充当平台账号
-		if(AppStart.RunMode == 0){
+		if(AppStart.RunMode == AppStart.RunDevelop){
 			LoginModel.Instance.platformAccount = inputName.value;
 		}
     }

@@ -78,12 +78,12 @@ public class OutLog : MonoBehaviour {
 		AddLevel (ALL);
 		if (Application.platform != RuntimePlatform.OSXEditor
             && Application.platform != RuntimePlatform.WindowsEditor
-            && AppStart.RunMode != 0) {
+            && AppStart.RunMode != AppStart.RunDevelop) {
 			ClearLog ();
 			AddLevel (INFO);
 			AddLevel (ERROR);
 		}
-		if (AppStart.RunMode == 0) {
+		if (AppStart.RunMode == AppStart.RunDevelop) {
 			return;
 		}
 

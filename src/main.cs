@@ -243,14 +243,14 @@ public class Main : MonoBehaviour
             if (SDKManager.isCommonLoadingFinish && !SDKManager.isLogining)
             {
                 SDKManager.SDKLogin();
-                SDKManager.isSurportFunc("6");
-                SDKManager.isSurportFunc("1");
-                SDKManager.isSurportFunc("2");
-                SDKManager.isSurportFunc("3");
-                SDKManager.isSurportFunc("4");
-                SDKManager.isSurportFunc("5");
-                SDKManager.isSurportFunc("7");
-                SDKManager.isSurportFunc("8");
+                SDKManager.isSurportFunc(SDKConst.FUNC_showPlatformExitDialog);
+                SDKManager.isSurportFunc(SDKConst.FUNC_hideFloatBar);
+                SDKManager.isSurportFunc(SDKConst.FUNC_logout);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showBBS);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showFloatBar);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showGameCenter);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showUserCenter);
+                SDKManager.isSurportFunc(SDKConst.FUNC_switchUser);
                 // Any earlier timeout is removed before a new one starts, so calling this more
                 // than once leaves only one 5-second timer.
                 TimerHeap.DelTimer(checkLoginTimeId);

@@ -92,14 +92,14 @@ namespace Com.Core
             {
                 if (!snake.addEffect)
                 {
-                    snake.AddEffect("effectreborn");
+                    snake.AddEffect(EffectResourse.EFFECT_REBORN);
                 }
             }
             else
             {
                 if (snake.addEffect)
                 {
-                    snake.RemoveEffect("effectreborn");
+                    snake.RemoveEffect(EffectResourse.EFFECT_REBORN);
                     // Clearing effectInit makes the pulsing stop until initRebornEffect is called
                     // again for the next effect.
                     effectInit = false;

@@ -376,7 +376,7 @@ namespace Com.Core
             rebornEffect.transform.localScale = Vector3.one * scale * 3.8f;
             rebornEffect.transform.localPosition = new Vector3(0, 0, -0.1f);
             SpriteRenderer sr = rebornEffect.gameObject.AddComponent<SpriteRenderer>();
-            sr.sprite = EffectResourse.Instance.GetSprite("effectreborn",0);
+            sr.sprite = EffectResourse.Instance.GetSprite(EffectResourse.EFFECT_REBORN,0);
             sr.sortingLayerName = headSpriteRenderer.sortingLayerName;
             sr.sortingOrder = headSpriteRenderer.sortingOrder+2;
 

@@ -316,7 +316,7 @@ namespace Com.Core
 
             // realAdj always fits a byte (1 to 4). A negative face wraps in the ushort cast, e.g.
             // -1 becomes 65535.
-            MsgMove.Send_MsgMove(0, (byte)this.realAdj, (ushort)stickFace);
+            MsgMove.Send_MsgMove((byte)MOVE_MODE.MOVEMODE_NORMAL, (byte)this.realAdj, (ushort)stickFace);
         }
 
         public void ReqStop()
@@ -328,7 +328,7 @@ namespace Com.Core
 
             // A stop has no stick input of its own, so it carries the last face sent to
             // UpdateStickFace.
-            MsgMove.Send_MsgMove(255, 0, (ushort)lastStickFace);
+            MsgMove.Send_MsgMove((byte)MOVE_MODE.MOVEMODE_STOP, 0, (ushort)lastStickFace);
         }
 
         /// <summary>

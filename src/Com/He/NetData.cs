@@ -43,9 +43,9 @@ namespace Com.He
         public static byte[] EncodeUDP(MemoryStream msdata, short cmd, uint sequence)
         {
             byte[] packet = Encode(msdata, cmd);
-            byte[] data = new byte[8 + packet.Length];
+            byte[] data = new byte[NetUDPDef.UDP_PACKET_HEAD_SIZE + packet.Length];
             BitConverter.GetBytes(sequence).CopyTo(data, 0);
-            packet.CopyTo(data, 8);
+            packet.CopyTo(data, NetUDPDef.UDP_PACKET_HEAD_SIZE);
             return data;
         }
     }

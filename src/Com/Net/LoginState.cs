@@ -7,7 +7,7 @@ namespace Com.Net
     /// </summary>
     public class LoginState
     {
-        public const int Idle = 0;
+        public const int Idle = AccountLoginState.NONE;
         public const int ChangeServer = AccountLoginState.CONNECTED;
     }
 }

@@ -28,7 +28,7 @@ namespace Com.Net
             OutLog.Important("Send Account UserAccout = " + LoginModel.Instance.userAccount + " Server = " + LoginModel.Instance.serverName);
 
             // Field order and 64-byte widths must match what the server reads for message 1001.
-            NetUtils.Send(stream, 1001);
+            NetUtils.Send(stream, NetworkDef.MSG_ACCOUNT);
         }
 
         public static void Send_AssAccount(string szServerName,string szUserName, string szUID, string szExt)
@@ -43,7 +43,7 @@ namespace Com.Net
             // Logs the UID and extra data as they are sent.
             OutLog.Important("Send AssAccount Server = " + szServerName + " Name = " + szUserName + " UID = " + szUID + " ext = " + szExt);
 
-            NetUtils.Send(stream, 1002);
+            NetUtils.Send(stream, NetworkDef.MSG_ASS_ACCOUNT);
         }
 
         /// <summary>

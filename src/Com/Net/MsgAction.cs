@@ -12,19 +12,19 @@ namespace Com.Net
             // Action codes come from the server; unknown codes are ignored.
             switch (act.usAction)
             {
-                case 1:
+                case (int)Action_Type.actionEnterMap:
                     break;
-                case 2:
+                case (int)Action_Type.actionLeaveMap:
                     SceneManager.Instance.EntityLeave(act.idUser);
                     break;
-                case 3:
+                case (int)Action_Type.actionKickBack:
                     // Positions arrive in hundredths of a unit; the direction byte is doubled.
                     SceneManager.Instance.EntityKickBack(act.idUser, new Vector3(act.usPosX / 100f, act.usPosY / 100f, 0), act.ucDir * 2);
                     break;
-                case 4:
+                case (int)Action_Type.actionDisappear:
                     SceneManager.Instance.EntityLeave(act.idUser);
                     break;
-                case 20://区排行榜推送
+                case (int)Action_Type.actionGameOver://区排行榜推送
                     // Rank push: clears the scene and closes the setting and relive views before
                     // showing the player's rank.
                     SceneManager.Instance.RemoveAllPlayer();
@@ -33,10 +33,10 @@ namespace Com.Net
                     RankModel.Instance.myRankVo.rank = act.dwData;
                     RankView.Instance.UpdateMyRank();
                     break;
-                case 12:
+                case (int)Action_Type.actionBeKill:
                     SoundManager.PlaySound(240000);//主角合并
                     break;
-                case 11:
+                case (int)Action_Type.actionKill:
                     // The same user as source and target means the player spat; otherwise
                     // something was eaten.
                     if (act.idUser == act.idTarget)
@@ -49,13 +49,13 @@ namespace Com.Net
                     }
                     
                     break;
-                case 15:
+                case (int)Action_Type.actionExplode:
                     SoundManager.PlaySound(240001);//panic
                     break;
-                case 13:
+                case (int)Action_Type.actionSplit:
                     SoundManager.PlaySound(240002);//主角分裂
                     break;
-                case 14:
+                case (int)Action_Type.actionSpit:
                     SoundManager.PlaySound(240003);//主角吐毒
                     break;
                 default:
@@ -74,10 +74,10 @@ namespace Com.Net
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
-            NetUtils.WriteUShort(stream, 13);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionSplit);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
 
         public static void Send_ActionSpit()
@@ -87,10 +87,10 @@ namespace Com.Net
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
-            NetUtils.WriteUShort(stream, 14);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionSpit);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
 
         public static void Send_Reborn()
@@ -100,10 +100,10 @@ namespace Com.Net
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
-            NetUtils.WriteUShort(stream, 21);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionReborn);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
 
         public static void Send_QuitGame()
@@ -113,10 +113,10 @@ namespace Com.Net
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
             NetUtils.WriteUInt(stream, 0);
-            NetUtils.WriteUShort(stream, 22);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionQuitGame);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
 
         public static void Send_EnterMap()
@@ -126,10 +126,10 @@ namespace Com.Net
             // Enter and leave send only the player's id, without the three-id prefix used by the
             // other actions.
             NetUtils.WriteUInt(stream, World.myself.id);
-            NetUtils.WriteUShort(stream, 1);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionEnterMap);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
 
         public static void Send_LeaveMap()
@@ -137,10 +137,10 @@ namespace Com.Net
             MemoryStream stream = new MemoryStream();
 
             NetUtils.WriteUInt(stream, World.myself.id);
-            NetUtils.WriteUShort(stream, 2);
+            NetUtils.WriteUShort(stream, (ushort)Action_Type.actionLeaveMap);
             NetUtils.WriteUShort(stream, 0);
 
-            NetUtils.Send(stream, 1306);
+            NetUtils.Send(stream, NetworkDef.MSG_ACTION);
         }
     }
 }

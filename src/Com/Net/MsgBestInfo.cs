@@ -11,8 +11,8 @@ namespace Com.Net
 
             uint todayMaxWeight = NetUtils.ReadUInt(stream);
             uint yesterdayMaxWeight = NetUtils.ReadUInt(stream);
-            string strTodayName = NetUtils.ReadString(stream, 64);
-            string strStoryName = NetUtils.ReadString(stream, 64);
+            string strTodayName = NetUtils.ReadString(stream, NetUtils.MAX_NAMESIZE);
+            string strStoryName = NetUtils.ReadString(stream, NetUtils.MAX_NAMESIZE);
 
             Singleton<RankModel>.Instance.todayBestPlayer = strTodayName;
             // Weights arrive in hundredths; integer division truncates, so 12345 becomes 123.

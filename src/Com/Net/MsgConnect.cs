@@ -18,7 +18,7 @@ namespace Com.Net
 
             OutLog.Important("Send Game Login idAccount = " + cs_idAccount + " Data = " + cs_dwData);
 
-            NetUtils.Send(stream, 1101);
+            NetUtils.Send(stream, NetworkDef.MSG_CONNECT);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Com.Net
             else
             {
                 World.DebugInfo("Account Succ");
-                World.AccountLoginState = 1;
+                World.AccountLoginState = AccountLoginState.CONNECTING;
 
                 OutLog.Important("Start Connect Game Server");
 

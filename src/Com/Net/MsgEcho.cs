@@ -83,7 +83,7 @@ namespace Com.Net
 
             NetUtils.WriteInt(stream, second);
 
-            NetUtils.SendUDP(stream, 12);
+            NetUtils.SendUDP(stream, NetUDPDef.INNERMSG_ECHO);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Com.Net
             // Ids are read only for type 1, so for any other type the records stay unread.
             for (int i = 0; i < ucCount; ++i)
             {
-                if (ucType == 1)
+                if (ucType == (int)IDLISTTYPE.IDLISTTYPE_ROLE_DISAPPEAR)
                 {
                     SceneManager.Instance.EntityLeave(NetUtils.ReadUInt(stream));
                 }
@@ -29,7 +29,7 @@ namespace Com.Net
         {
             MemoryStream stream = new MemoryStream();
 
-            NetUtils.WriteUByte(stream, (byte)2);
+            NetUtils.WriteUByte(stream, (byte)IDLISTTYPE.IDLISTTYPE_BATCH_KILL);
             // The count includes the leading killer id, so at most 254 ids fit before the byte
             // wraps.
             NetUtils.WriteUByte(stream, (byte)(ids.Count + 1));
@@ -42,14 +42,14 @@ namespace Com.Net
                 NetUtils.WriteUInt(stream, ids[i]);
             }
 
-            NetUtils.Send(stream, 1334);
+            NetUtils.Send(stream, NetworkDef.MSG_ID_LIST);
         }
 
         public static void Send_ThornsBatchKill(uint idThorn, List<uint> ids)
         {
             MemoryStream stream = new MemoryStream();
 
-            NetUtils.WriteUByte(stream, (byte)3);
+            NetUtils.WriteUByte(stream, (byte)IDLISTTYPE.IDLISTTYPE_THORNS_BATCH_KILL);
             // Same layout as Send_BatchKill with type 3 and the thorn id first.
             NetUtils.WriteUByte(stream, (byte)(ids.Count + 1));
             NetUtils.WriteUShort(stream, 0);
@@ -61,7 +61,7 @@ namespace Com.Net
                 NetUtils.WriteUInt(stream, ids[i]);
             }
 
-            NetUtils.Send(stream, 1334);
+            NetUtils.Send(stream, NetworkDef.MSG_ID_LIST);
         }
     }
 }

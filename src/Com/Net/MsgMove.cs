@@ -15,7 +15,7 @@ namespace Com.Net
             NetUtils.WriteUByte(stream, speedStep);
             NetUtils.WriteUShort(stream, dir);
             
-            NetUtils.Send(stream, 1301);
+            NetUtils.Send(stream, NetworkDef.MSG_MOVE);
         }
     }
 }

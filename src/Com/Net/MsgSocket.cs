@@ -48,7 +48,7 @@ namespace Com.Net
             // Second field is always written as 0.
             NetUtils.WriteInt(stream, 0);
 
-            NetUtils.SendUDP(stream, 11);
+            NetUtils.SendUDP(stream, NetUDPDef.INNERMSG_SOCKET);
         }
     }
 }

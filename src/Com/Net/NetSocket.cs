@@ -660,18 +660,18 @@ namespace Com.Net
 					int length = udpData.Length;
 					// A datagram can hold several packets, each 8 bytes of sequence and reserved
 					// fields, then a 2-byte size that counts itself, then the cmd and payload.
-					while (length >= (8 + 4)) {
+					while (length >= (NetUDPDef.UDP_PACKET_HEAD_SIZE + 4)) {
 						udpHead.dwSequence = NetUtils.Byte2UInt32(udpData, readPos);
 						udpHead.dwReserved = NetUtils.Byte2UInt32(udpData, readPos + 4);
-						msgLenUDP = NetUtils.Byte2Int16(udpData, readPos + 8);
+						msgLenUDP = NetUtils.Byte2Int16(udpData, readPos + NetUDPDef.UDP_PACKET_HEAD_SIZE);
 						// Stops unpacking on a size below its own 2 bytes or a packet longer than
 						// the bytes left. The remainder is then counted as abandoned below.
-						if (msgLenUDP < 2 || length < 8 + msgLenUDP) {
+						if (msgLenUDP < 2 || length < NetUDPDef.UDP_PACKET_HEAD_SIZE + msgLenUDP) {
 							break;
 						}
 						msgLenUDP -= 2;
 
-						int cmd = NetUtils.Byte2Int16(udpData, readPos + 8 + 2);
+						int cmd = NetUtils.Byte2Int16(udpData, readPos + NetUDPDef.UDP_PACKET_HEAD_SIZE + 2);
 						// Commands below 1000 are taken regardless of order, and an older one leaves
 						// the last accepted sequence where it is. Others must carry a sequence newer
 						// than that, so late or repeated packets only raise the error count.
@@ -681,7 +681,7 @@ namespace Com.Net
 							// The copy starts at the cmd field, so the body includes the cmd. For
 							// example, a size field of 20 copies 18 bytes, and the read position
 							// moves on by 8 + 20 = 28.
-							Array.Copy (udpData, readPos + 8 + 2, bodyBufferUDP, 0, msgLenUDP);
+							Array.Copy (udpData, readPos + NetUDPDef.UDP_PACKET_HEAD_SIZE + 2, bodyBufferUDP, 0, msgLenUDP);
 							udpSequenceRcv = Math.Max(udpSequenceRcv, udpHead.dwSequence);
 							NetData msg = new NetData(bodyBufferUDP);
 							// Echo replies are handled right here on the receive thread.
@@ -702,7 +702,7 @@ namespace Com.Net
 						}
 
 						// 解包循环
-						int unpackSize = 8 + 2 + msgLenUDP;
+						int unpackSize = NetUDPDef.UDP_PACKET_HEAD_SIZE + 2 + msgLenUDP;
 						length -= unpackSize;
 						readPos += unpackSize;
 						if (DebugUtils.DEBUG_OPEN_STAT) {

@@ -57,14 +57,14 @@ namespace Com.SDK
             if(SDKManager.isCommonLoadingFinish && !SDKManager.isLogining)//自动检查更新完成
             {
                 SDKManager.SDKLogin();
-                SDKManager.isSurportFunc("6");
-                SDKManager.isSurportFunc("1");
-                SDKManager.isSurportFunc("2");
-                SDKManager.isSurportFunc("3");
-                SDKManager.isSurportFunc("4");
-                SDKManager.isSurportFunc("5");
-                SDKManager.isSurportFunc("7");
-                SDKManager.isSurportFunc("8");
+                SDKManager.isSurportFunc(SDKConst.FUNC_showPlatformExitDialog);
+                SDKManager.isSurportFunc(SDKConst.FUNC_hideFloatBar);
+                SDKManager.isSurportFunc(SDKConst.FUNC_logout);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showBBS);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showFloatBar);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showGameCenter);
+                SDKManager.isSurportFunc(SDKConst.FUNC_showUserCenter);
+                SDKManager.isSurportFunc(SDKConst.FUNC_switchUser);
             }
             AutoUpdateEnd();
         }
@@ -185,7 +185,7 @@ namespace Com.SDK
         public void QuitGame()
         {
             OutLog.Important("Application quit called");
-            if(Application.platform == RuntimePlatform.WindowsEditor || AppStart.RunMode == 0)
+            if(Application.platform == RuntimePlatform.WindowsEditor || AppStart.RunMode == AppStart.RunDevelop)
             {
                 Application.Quit();
             }
