@@ -294,9 +294,7 @@ public class BaseView<T> : Singleton<T>, IView where T : new()
         }
         else
         {
-            var f = gameObject.activeInHierarchy;
-
-            if (f == false)
+            if (!gameObject.activeInHierarchy)
             {
                 if (alphaDuration > 0)
                 {

@@ -43,8 +43,8 @@ public class World
     public static bool isReconnect = false;
 
     /// <summary>
-    /// Global state shared across the whole client. It is set during Main startup, so it is null
-    /// before GameStart runs.
+    /// The login step, one of the AccountLoginState values; it is 0 (NONE) until a login
+    /// starts.
     /// </summary>
     public static int AccountLoginState = 0;
 

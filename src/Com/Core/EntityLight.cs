@@ -46,7 +46,7 @@ namespace Com.Core
             {
                 return sprites[name];
             }
-            OutLog.Error((string)null, "don't contains light sprite:" + name);
+            OutLog.Error(null, "don't contains light sprite:" + name);
             return null;
         }
     }

@@ -26,7 +26,7 @@ namespace Com.Core
             base.LoadResFinishCallback(prefab);
             GameObject.name = "myself_" + cfgId + "_" + id;
             GameObject.tag = "Player";
-            head.name = GameObject.name + "_head"; ;
+            head.name = GameObject.name + "_head";
             controller.InitNode();            
             if (SceneManager.Instance.IsSceneLoaded)
             {

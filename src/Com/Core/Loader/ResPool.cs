@@ -5,7 +5,7 @@ namespace Com.Core.Loader
 {
     /// <summary>
     /// Resources already loaded, by their Resources-style path (no extension), which
-    /// ResManager.Load prefers over Resources. No code here puts anything in the pool yet, so
+    /// ResManager.Load prefers over Resources. Nothing puts anything in the pool, so
     /// every lookup falls through to Resources.
     /// </summary>
     public class ResPool
