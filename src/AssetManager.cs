@@ -157,18 +157,18 @@ public partial class AssetManager : MonoBehaviour
         else
         {
             // Without bundles, the same sprite sets come from Resources under matching paths.
-            Sprite[] s = Resources.LoadAll<Sprite>("AssetBundle/Image/boll_sprite1");
-            foreach (var item in s)
+            Sprite[] bodySprites = Resources.LoadAll<Sprite>("AssetBundle/Image/boll_sprite1");
+            foreach (var item in bodySprites)
             {
                 BodyPool.SetSprite(item.name, item);
             }
-            Sprite[] s2 = Resources.LoadAll<Sprite>("AssetBundle/Image/light_sprite2");
-            foreach (var item in s2)
+            Sprite[] lightSprites = Resources.LoadAll<Sprite>("AssetBundle/Image/light_sprite2");
+            foreach (var item in lightSprites)
             {
                 LightPools.SetSprite(item.name, item);
             }
-            Sprite[] s3 = Resources.LoadAll<Sprite>("AssetBundle/Image/spore_sprite1");
-            foreach (var item in s3)
+            Sprite[] sporeSprites = Resources.LoadAll<Sprite>("AssetBundle/Image/spore_sprite1");
+            foreach (var item in sporeSprites)
             {
                 LightPools.SetSprite(item.name, item);
             }
@@ -188,8 +188,8 @@ public partial class AssetManager : MonoBehaviour
 
     private void LoadLightFinish(Object obj)
     {
-        AssetBundle snakeAssetBundle = (AssetBundle)obj;
-        Sprite[] spriteArr = snakeAssetBundle.LoadAllAssets<Sprite>();
+        AssetBundle lightAssetBundle = (AssetBundle)obj;
+        Sprite[] spriteArr = lightAssetBundle.LoadAllAssets<Sprite>();
 
         foreach (var sprite in spriteArr)
         {

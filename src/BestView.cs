@@ -65,9 +65,9 @@ public class BestView : BaseView<BestView>
 		storyBest = this.FindComponent<UILabel>("lblstorybest");
 		storyBestMass = this.FindComponent<UILabel>("lblstorymass");
 		btnRank = this.FindComponent<Button>("RankBtn");
-		btnRank.onClick += SelectGameSetPanel;
+		btnRank.onClick += ClickBtnRank;
 		btnBeoand = this.FindComponent<Button>("BeyondBtn");
-		btnBeoand.onClick += SelectOperSetPanel;
+		btnBeoand.onClick += ClickBtnBeyond;
 		btnClose = this.FindComponent<UIButton>("CloseBtn");
 		EventDelegate.Add(btnClose.onClick, ClosePanel);
 	}
@@ -77,12 +77,12 @@ public class BestView : BaseView<BestView>
 		this.CloseView();
 	}
 
-	private void SelectGameSetPanel(UnityEngine.GameObject go)
+	private void ClickBtnRank(UnityEngine.GameObject go)
 	{
 		NotifyView.Instance.ShowMiddleAutoClose("暂未开放");
 	}
 
-	private void SelectOperSetPanel(UnityEngine.GameObject go)
+	private void ClickBtnBeyond(UnityEngine.GameObject go)
 	{
 		LoginView.Instance.QuickLogin();
 	}

@@ -108,8 +108,7 @@ public class ControlStick : MonoBehaviour
         actualCenterBg.y = m_tranControllerBg.localPosition.y * Screen.height / (RelatedCamera.orthographicSize / RelatedCamera.aspect);
 
         // The range is a fraction of the longer screen side: 0.08 * 1920 = 153.6 pixels.
-        var t = Mathf.Max(Screen.width, Screen.height);
-        actualRangeStick = rangeStick * t;
+        actualRangeStick = rangeStick * Mathf.Max(Screen.width, Screen.height);
 
 		//坐标系转换
 		actualCenterBg = new Vector2(actualCenterBg.x, Screen.height - actualCenterBg.y);
@@ -188,10 +187,10 @@ public class ControlStick : MonoBehaviour
 
                 // The same value sets the speed and the knob offset. y is negated because touch
                 // positions count down from the top while UI local y points up.
-                float randain = World.cfg.stickMoveRadius * this.strength;
-                World.myself.UpdateSpeedAdj(randain);
+                float stickDistance = World.cfg.stickMoveRadius * this.strength;
+                World.myself.UpdateSpeedAdj(stickDistance);
                 World.myself.UpdateStickFace(EntityUtils.GetEulerAngle(new Vector2(direction.x, -direction.y)));                              
-                m_tranControllerButton.localPosition = m_tranControllerBtnOriginalPos.localPosition + new Vector3(direction.x * randain, -direction.y * randain, 0);                
+                m_tranControllerButton.localPosition = m_tranControllerBtnOriginalPos.localPosition + new Vector3(direction.x * stickDistance, -direction.y * stickDistance, 0);                
 				if (this.isFirstMove) {					
 					this.isFirstMove = false;					
 				}
@@ -209,43 +208,43 @@ public class ControlStick : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.W))
 		{
 			this.curKeyCode |= ControlStick.responseKeys[KeyCode.W];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyDown(KeyCode.S))
 		{
 			this.curKeyCode |= ControlStick.responseKeys[KeyCode.S];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyDown(KeyCode.A))
 		{
 			this.curKeyCode |= ControlStick.responseKeys[KeyCode.A];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyDown(KeyCode.D))
 		{
 			this.curKeyCode |= ControlStick.responseKeys[KeyCode.D];
-			isPress();
+			UpdateKeyMove();
 		}
 		
 		if (Input.GetKeyUp(KeyCode.W))
 		{
 			this.curKeyCode &= ~ControlStick.responseKeys[KeyCode.W];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyUp(KeyCode.S))
 		{
 			this.curKeyCode &= ~ControlStick.responseKeys[KeyCode.S];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyUp(KeyCode.A))
 		{
 			this.curKeyCode &= ~ControlStick.responseKeys[KeyCode.A];
-			isPress();
+			UpdateKeyMove();
 		}
 		if (Input.GetKeyUp(KeyCode.D))
 		{
 			this.curKeyCode &= ~ControlStick.responseKeys[KeyCode.D];
-			isPress();
+			UpdateKeyMove();
 		}
 
         longPressMouseTime += Time.deltaTime;
@@ -311,7 +310,7 @@ public class ControlStick : MonoBehaviour
         {KeyCode.D, 8},
     };
 
-	void isPress() 
+	void UpdateKeyMove() 
 	{
 		// Any held key takes over at full strength and sets isKeyMove, which stops touch tracking
 		// in Update. Releasing every key stops movement.
@@ -409,10 +408,9 @@ public class ControlStick : MonoBehaviour
                         if (t.phase == TouchPhase.Began)
                         {
                             touchScreenPos = t.position;
-                            Vector3 pos = RelatedCamera.ScreenToWorldPoint((Vector3)t.position);
+                            Vector3 pos = RelatedCamera.ScreenToWorldPoint(t.position);
 							this.transform.position = pos;
-							Vector2 vecTouch = new Vector2(t.position.x, screenHeight - t.position.y);
-							touchPosition = vecTouch;
+							touchPosition = new Vector2(t.position.x, screenHeight - t.position.y);
                             fingerId = t.fingerId;
                             break;
                         }
@@ -425,8 +423,7 @@ public class ControlStick : MonoBehaviour
                         if (t.fingerId == fingerId)
                         {
                             touchScreenPos = t.position;
-						    Vector2 vecTouch = new Vector2(t.position.x, screenHeight - t.position.y);
-						    touchPosition = vecTouch;
+						    touchPosition = new Vector2(t.position.x, screenHeight - t.position.y);
                             break;
                         }
                     }

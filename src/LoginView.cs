@@ -296,8 +296,8 @@ public class LoginView : BaseView<LoginView>
 		PlayerPrefs.SetString (GetUserNameKey (), inputName.value);
 		// Assumes selectServerIndex is in range; Login only gets here after checking that.
 		PlayerPrefs.SetString (GetServerKey (), serverList[selectServerIndex].serverId);
-		PlayerPrefs.SetString (GetServerIP (), serverList[selectServerIndex].ip);
-		PlayerPrefs.SetInt (GetServerPort (), serverList[selectServerIndex].port);
+		PlayerPrefs.SetString (GetServerIPKey (), serverList[selectServerIndex].ip);
+		PlayerPrefs.SetInt (GetServerPortKey (), serverList[selectServerIndex].port);
 	}
     #region 账号和服务器保存的key
 	private string GetUserNameKey()
@@ -307,7 +307,7 @@ public class LoginView : BaseView<LoginView>
 		return Application.dataPath + ":UserName";
 	}
 
-    public string GetUserID()
+    public string GetUserIDKey()
     {
         return Application.dataPath + ":UserID";
     }
@@ -326,12 +326,12 @@ public class LoginView : BaseView<LoginView>
         return Application.dataPath + ":ServerId";
 	}
 	
-	private string GetServerIP()
+	private string GetServerIPKey()
 	{
 		return Application.dataPath + ":IP";
 	}
 	
-	private string GetServerPort()
+	private string GetServerPortKey()
 	{
 		return Application.dataPath + ":Port";
 	}
@@ -427,10 +427,10 @@ public class LoginView : BaseView<LoginView>
 
 	private void ClickBtnnameRefresh(GameObject obj)
 	{
-        string str = Com.Data.TRandomName.GetRandomName();
-        if (!string.IsNullOrEmpty(str))
+        string randomName = Com.Data.TRandomName.GetRandomName();
+        if (!string.IsNullOrEmpty(randomName))
         {
-            inputName.value = str;
+            inputName.value = randomName;
         }
 	}
 	

@@ -531,8 +531,8 @@ public class MainView : BaseView<MainView>
 			return;
 		}
 		lblDebugFps.text = text;
-		imgDebugFps.width = (int)lblDebugFps.width + 10;
-		imgDebugFps.height = (int)lblDebugFps.height;
+		imgDebugFps.width = lblDebugFps.width + 10;
+		imgDebugFps.height = lblDebugFps.height;
 	}
 	#endregion
 
@@ -563,16 +563,16 @@ public class MainView : BaseView<MainView>
 
 	public void UpdateRankData_my(System.IO.MemoryStream msdata)
 	{
-		MainRankData data = new MainRankData();
-		data.id = NetUtils.ReadUInt(msdata);
-		data.rank = NetUtils.ReadUByte(msdata);
-		data.lastRank = NetUtils.ReadUByte(msdata);
+		MainRankData item = new MainRankData();
+		item.id = NetUtils.ReadUInt(msdata);
+		item.rank = NetUtils.ReadUByte(msdata);
+		item.lastRank = NetUtils.ReadUByte(msdata);
 		// This skips a 2-byte field that is not used. The read order must match the server message
 		// layout: uint, byte, byte, ushort, then a 64-byte string.
 		NetUtils.ReadUShort(msdata);
-		data.name = NetUtils.ReadString(msdata, 64);
+		item.name = NetUtils.ReadString(msdata, NetUtils.MAX_NAMESIZE);
 
-		this.my = data;
+		this.my = item;
 
 		UpdateRankList(my, this.data);
 	}
@@ -591,7 +591,7 @@ public class MainView : BaseView<MainView>
 			item.rank = NetUtils.ReadUByte(msdata);
 			item.lastRank = NetUtils.ReadUByte(msdata);
 			NetUtils.ReadUShort(msdata);
-			item.name = NetUtils.ReadString(msdata, 64);
+			item.name = NetUtils.ReadString(msdata, NetUtils.MAX_NAMESIZE);
 
 			data.Add(item);
 			// The player's own row takes its rank from the list entry with the same id.
@@ -618,7 +618,7 @@ public class MainView : BaseView<MainView>
 			item.rank = NetUtils.ReadUByte(msdata);
 			item.lastRank = NetUtils.ReadUByte(msdata);
 			NetUtils.ReadUShort(msdata);
-			item.name = NetUtils.ReadString(msdata, 64);
+			item.name = NetUtils.ReadString(msdata, NetUtils.MAX_NAMESIZE);
 
 			data.Add(item);
 			if (my != null && item.id == my.id)
@@ -648,7 +648,7 @@ public class MainView : BaseView<MainView>
 			item.rank = NetUtils.ReadUByte(msdata);
 			item.lastRank = NetUtils.ReadUByte(msdata);
 			NetUtils.ReadUShort(msdata);
-			item.name = NetUtils.ReadString(msdata, 64);
+			item.name = NetUtils.ReadString(msdata, NetUtils.MAX_NAMESIZE);
 
 			data.Add(item);
 			if (my != null && item.id == my.id)

@@ -44,19 +44,19 @@ public class ReConnectView : BaseView<ReConnectView>
         lblText = FindComponent<UILabel>("LblMiddleText");
 		panel = FindComponent<UIPanel>("Loadingbar");
     }
-	float num =0.1f;
+	float sweepProgress =0.1f;
 	public override void Update ()
 	{
 		// Steps the clip offset by 0.03 each frame and wraps it at 1, so the loading bar sweeps
 		// across again and again.
-		num+=0.03f;
+		sweepProgress+=0.03f;
 		
-		if(num>1f){
-			num = 0.1f;
+		if(sweepProgress>1f){
+			sweepProgress = 0.1f;
 		}
-		// When num is 1 the offset is 0; smaller values shift the clip window to the left by part
+		// When sweepProgress is 1 the offset is 0; smaller values shift the clip window to the left by part
 		// of the panel's width.
-		panel.clipOffset = new Vector2(panel.width * (num-1),0);
+		panel.clipOffset = new Vector2(panel.width * (sweepProgress-1),0);
 	}
     public void ShowMiddleDontClose(string content)
     {

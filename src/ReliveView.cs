@@ -77,8 +77,8 @@ public class ReliveView : BaseView<ReliveView>
 
 		// There is a 5-second auto-close countdown. The label shows the number of seconds left.
 		closeDuration = 5;
-		string num = ((int)closeDuration).ToString();
-		btnOk.label.text = TLanguage.GetContent(230603, num, num.Length);
+		string secondsText = ((int)closeDuration).ToString();
+		btnOk.label.text = TLanguage.GetContent(230603, secondsText, secondsText.Length);
 		OpenView();
 
 		timeCountTimerId = TimerHeap.AddTimer(1000, 1000, timeCountdown);
@@ -95,8 +95,8 @@ public class ReliveView : BaseView<ReliveView>
 		}
 		else
 		{
-			string num = ((int)closeDuration).ToString();
-			btnOk.label.text = TLanguage.GetContent(230603, num, num.Length);
+			string secondsText = ((int)closeDuration).ToString();
+			btnOk.label.text = TLanguage.GetContent(230603, secondsText, secondsText.Length);
 		}
 	}
 

@@ -90,9 +90,9 @@ public class SceneManager
     }
 
     //缓存AOI信息  
-    private void AddAoiInfo (PlayerInfoData obj)
+    private void AddAoiInfo (PlayerInfoData player)
     {
-        aoiInfoList.Add (obj);
+        aoiInfoList.Add (player);
     }
     private void AddAoiInfo (MonsterInfoData light)
     {
@@ -103,71 +103,71 @@ public class SceneManager
     /// Before the scene is loaded, data is queued and replayed by Update. Ids already present are
     /// ignored.
     /// </summary>
-    public void EntityAdd (PlayerInfoData obj)
+    public void EntityAdd (PlayerInfoData player)
     {
         if (!IsSceneLoaded) {    //未加载地图
-            AddAoiInfo (obj);
+            AddAoiInfo (player);
             return;
         }
-        if (entityList.ContainsKey (obj.idRole)) {
+        if (entityList.ContainsKey (player.idRole)) {
             return;
         }
         // Only the role owned by World.myself.id becomes EntityMyself. Every other player becomes
         // a Snake EntityBoll.
-        if (obj.idOwner == World.myself.id) { // 本机
+        if (player.idOwner == World.myself.id) { // 本机
             EntityMyself entity = new EntityMyself ();
-            entity.id = obj.idRole;
-            entity.ownerId = obj.idOwner;
-            entity.state = obj.dwEffect;
-            entity.name = obj.name;
+            entity.id = player.idRole;
+            entity.ownerId = player.idOwner;
+            entity.state = player.dwEffect;
+            entity.name = player.name;
             // Server values are scaled by 100. Positions keep the fraction (12345 gives 123.45),
             // but weight uses integer division (250 gives 2).
-            entity.X = obj.usPosX / 100f;
-            entity.Y = obj.usPosY / 100f;
-            entity.weight = obj.dwWeight / 100;
-            entity.cfgId = (int)obj.dwBaseLook;
-            entity.face = obj.usDir;
+            entity.X = player.usPosX / 100f;
+            entity.Y = player.usPosY / 100f;
+            entity.weight = player.dwWeight / 100;
+            entity.cfgId = (int)player.dwBaseLook;
+            entity.face = player.usDir;
             EntityAdd(entity);
         } else { // 其它玩家
             EntityBoll entity = new EntityBoll(EntityType.Snake);
-            entity.id = obj.idRole;
-            entity.ownerId = obj.idOwner;
-            entity.state = obj.dwEffect;
-            entity.name = obj.name;
-            entity.X = obj.usPosX / 100f;
-            entity.Y = obj.usPosY / 100f;
-            entity.weight = obj.dwWeight / 100;
-            entity.cfgId = (int)obj.dwBaseLook;
-            entity.face = obj.usDir;
+            entity.id = player.idRole;
+            entity.ownerId = player.idOwner;
+            entity.state = player.dwEffect;
+            entity.name = player.name;
+            entity.X = player.usPosX / 100f;
+            entity.Y = player.usPosY / 100f;
+            entity.weight = player.dwWeight / 100;
+            entity.cfgId = (int)player.dwBaseLook;
+            entity.face = player.usDir;
             EntityAdd(entity);
         }
     }
 
-    public void EntityAdd (MonsterInfoData obj)
+    public void EntityAdd (MonsterInfoData monster)
     {
         if (!IsSceneLoaded) {    //未加载地图 缓存数据 等待主角加载完开始生产
-            AddAoiInfo (obj);
+            AddAoiInfo (monster);
             return;
         }
-        if (entityList.ContainsKey (obj.id)) {
+        if (entityList.ContainsKey (monster.id)) {
             return;
         }
         // Thorns use a fixed cfgId and are their own owner.
-        if (obj.ucTypeType == (int)EntityType.Thorn) {
+        if (monster.ucTypeType == (int)EntityType.Thorn) {
             EntityBoll entity = new EntityBoll(EntityType.Thorn);
-            entity.id = obj.id;
-            entity.ownerId = obj.id;
-            entity.X = obj.usPosX / 100f;
-            entity.Y = obj.usPosY / 100f;
-            entity.weight = obj.weight / 100;
-            entity.cfgId = (int)130001;
-            entity.face = obj.usDir;
+            entity.id = monster.id;
+            entity.ownerId = monster.id;
+            entity.X = monster.usPosX / 100f;
+            entity.Y = monster.usPosY / 100f;
+            entity.weight = monster.weight / 100;
+            entity.cfgId = 130001;
+            entity.face = monster.usDir;
             EntityAdd(entity);
-        } else if (obj.ucTypeType == (int)EntityType.Light) {
+        } else if (monster.ucTypeType == (int)EntityType.Light) {
             EntityLight entity = NewEntityLight();
-            entity.id = obj.id;
+            entity.id = monster.id;
             // Float division, then truncation: 250 gives 2.
-            entity.weight = (uint)(obj.weight / 100f);
+            entity.weight = (uint)(monster.weight / 100f);
             entity.bornType = 1;
             // A pooled light keeps its earlier cfgId, so a random one is picked only for a fresh
             // light.
@@ -175,19 +175,19 @@ public class SceneManager
             {
                 entity.cfgId = UnityEngine.Random.Range(150001, 150010);
             }
-            entity.X = obj.usPosX / 100f;
-            entity.Y = obj.usPosY / 100f;
+            entity.X = monster.usPosX / 100f;
+            entity.Y = monster.usPosY / 100f;
             EntityAdd(entity);
-        } else if (obj.ucTypeType == (int)EntityType.Spore) {
+        } else if (monster.ucTypeType == (int)EntityType.Spore) {
             // The spore's config id travels in idOwner and also selects its pool.
-            EntityLight entity = NewEntitySpore((int)obj.idOwner);
-            entity.id = obj.id;
-            entity.cfgId = (int)obj.idOwner; // 孢子 IdOwner 存储
+            EntityLight entity = NewEntitySpore((int)monster.idOwner);
+            entity.id = monster.id;
+            entity.cfgId = (int)monster.idOwner; // 孢子 IdOwner 存储
 
-            entity.weight = (uint)(obj.weight / 100f);
+            entity.weight = (uint)(monster.weight / 100f);
 
-            entity.X = obj.usPosX / 100f;
-            entity.Y = obj.usPosY / 100f;
+            entity.X = monster.usPosX / 100f;
+            entity.Y = monster.usPosY / 100f;
             EntityAdd(entity);
         }
     }
@@ -247,10 +247,10 @@ public class SceneManager
             SoundManager.EntityLeave(id);
         } else { // 主机在 加载场景之前收到的aoi信息，"离去"状态
             {
-                PlayerInfoData obj;
+                PlayerInfoData player;
                 for (int i = 0; i < aoiInfoList.Count; i++) {
-                    obj = aoiInfoList[i];
-                    if (obj.idRole == id) {
+                    player = aoiInfoList[i];
+                    if (player.idRole == id) {
                         aoiInfoList.RemoveAt(i);
                         break;
                     }

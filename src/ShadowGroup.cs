@@ -37,12 +37,12 @@ public class ShadowGroup : MonoBehaviour  {
 	/// <summary>
 	/// 控制是否出现鼠标点击提示效果
 	/// </summary>
-	/// <param name="flag">If set to <c>true</c> flag.</param>
-	private void SetClickEffectVisible (bool flag) {
+	/// <param name="visible">If set to <c>true</c>, the effect shows; otherwise it is hidden.</param>
+	private void SetClickEffectVisible (bool visible) {
 		if (clickEffect == null) {
 			return;
 		}
-		if (flag) {
+		if (visible) {
 			if (clickEffect.gameObject.activeInHierarchy == false) {
 				clickEffect.gameObject.SetActive (true);
 			}

@@ -65,7 +65,7 @@ public static class ViewManager {
 		lock (openViewList) {
             // True when some remaining view leaves the main UI but is neither full-screen, the
             // main view, nor on the message or base layer.
-            bool genius = false; //判断是否已经有不是背包和全屏的UI
+            bool needBackground = false; //判断是否已经有不是背包和全屏的UI
 			openViewList.Remove (view);
 			foreach (var item in openViewList) {
 				if (item.isCloseMainUI) {
@@ -73,13 +73,13 @@ public static class ViewManager {
 					// are not counted.
 					break;	//遍历已经有不可关闭的ui
 				} else if(!item.isFullUI && !(item is MainView) && item.layerType != ViewLayer.MessageUI && item.layerType != ViewLayer.BaseUI){
-                    genius = true;
+                    needBackground = true;
                 }
 			}
             if (ViewTree.mainui.activeInHierarchy)//显示mainui不显示背景
 			{
                 SetBackgroundActive(false);
-            } else if (genius) //大于1不显示,只有一个界面的时候不关闭
+            } else if (needBackground) //大于1不显示,只有一个界面的时候不关闭
             {
                 SetBackgroundActive(true);
             } else
@@ -180,9 +180,9 @@ public static class ViewManager {
 	
 	private static int GetMaxDepth(ViewLayer layer) {
 		// Each layer owns a band of 100 starting at layer*100.
-		int zero = 100 * (int) layer;
+		int bandStart = 100 * (int) layer;
 		int minDepth = 1000;		//界面搜索的最初深度
-		int maxDepth = zero;		//让深度顺着正常UI走.
+		int maxDepth = bandStart;		//让深度顺着正常UI走.
 		//找到最小和最大的深度
 		foreach (IView view in openViewList) {
 			if (view.layerType == layer) {
@@ -204,12 +204,12 @@ public static class ViewManager {
 				foreach (UIPanel p in panels) {
 					// Shifts every panel in the layer so its lowest depth sits at the band start,
 					// keeping relative order.
-					p.depth = p.depth - minDepth + zero;
+					p.depth = p.depth - minDepth + bandStart;
 				}
 			}
 		}
 		// Returns the top depth after the shift, never below the band start. Example: layer 4,
 		// depths 420..437 gives 400+17=417.
-		return (maxDepth - minDepth + zero) < zero ? zero : maxDepth - minDepth + zero;
+		return (maxDepth - minDepth + bandStart) < bandStart ? bandStart : maxDepth - minDepth + bandStart;
 	}
 }

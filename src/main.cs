@@ -194,27 +194,27 @@ public class Main : MonoBehaviour
         {
             // The code and tips fields are read without checks; a response that is missing them
             // throws inside the callback.
-            JsonData getHttp = JsonMapper.ToObject(resp);
-            if (getHttp["code"].ToString() == "1")
+            JsonData json = JsonMapper.ToObject(resp);
+            if (json["code"].ToString() == "1")
             {
-                Singleton<LoginModel>.Instance.newServerNotice = getHttp["open_tips"].ToString().Replace("\\n", "\n");
-                Singleton<LoginModel>.Instance.maintainServerNotice = getHttp["update_tips"].ToString().Replace("\\n", "\n");
+                Singleton<LoginModel>.Instance.newServerNotice = json["open_tips"].ToString().Replace("\\n", "\n");
+                Singleton<LoginModel>.Instance.maintainServerNotice = json["update_tips"].ToString().Replace("\\n", "\n");
 
-                if (getHttp["server_list"].IsArray)
+                if (json["server_list"].IsArray)
                 {
                     // The list is cleared only when server_list is an array, so a malformed reply
                     // keeps the earlier list. In that case isServerLoad is also never set.
                     Singleton<LoginModel>.Instance._serverList.Clear();
-                    for (int i = 0; i < getHttp["server_list"].Count; i++)
+                    for (int i = 0; i < json["server_list"].Count; i++)
                     {
                         ServerInfo info = new ServerInfo();
-                        info.serverId = getHttp["server_list"][i]["server_id"].ToString();
-                        info.name = getHttp["server_list"][i]["server_name"].ToString();
-                        info.ip = getHttp["server_list"][i]["ip"].ToString();
-                        info.port = int.Parse(getHttp["server_list"][i]["port"].ToString());
-                        info.bgpIp = getHttp["server_list"][i]["bgp_ip"].ToString();
-                        info.bgpPort = int.Parse(getHttp["server_list"][i]["bgp_port"].ToString());
-                        info.state = int.Parse(getHttp["server_list"][i]["state"].ToString());
+                        info.serverId = json["server_list"][i]["server_id"].ToString();
+                        info.name = json["server_list"][i]["server_name"].ToString();
+                        info.ip = json["server_list"][i]["ip"].ToString();
+                        info.port = int.Parse(json["server_list"][i]["port"].ToString());
+                        info.bgpIp = json["server_list"][i]["bgp_ip"].ToString();
+                        info.bgpPort = int.Parse(json["server_list"][i]["bgp_port"].ToString());
+                        info.state = int.Parse(json["server_list"][i]["state"].ToString());
                         Singleton<LoginModel>.Instance._serverList.Add(info);
                     }
                     Singleton<LoginModel>.Instance.isServerLoad = true;
@@ -226,8 +226,8 @@ public class Main : MonoBehaviour
                 // isServerLoad is set on failure too, so the login screen stops waiting even
                 // without a list.
                 Singleton<LoginModel>.Instance.isServerLoad = true;
-                OutLog.Error(null, "HttpGetUrl  error: " + getHttp["error"].ToString());
-                Singleton<NotifyView>.Instance.ShowMiddleAutoClose("获取服务器列表失败, err:" + getHttp["error"].ToString(), 2f);
+                OutLog.Error(null, "HttpGetUrl  error: " + json["error"].ToString());
+                Singleton<NotifyView>.Instance.ShowMiddleAutoClose("获取服务器列表失败, err:" + json["error"].ToString(), 2f);
             }
         }, (errodCode) =>
         {

@@ -59,7 +59,7 @@ namespace Com.Core
         {
             // Effects already pooled call back at once; otherwise they are loaded from a bundle or
             // from Resources.
-            string effectB = effect + ".assetbundle";
+            string bundleName = effect + ".assetbundle";
             if (resoursePool.ContainsKey(effect))
             {
                 if (callback != null)
@@ -80,7 +80,7 @@ namespace Com.Core
                     else
                     {
                         callBackPool.Add(effect, callback);
-                        AssetManager.Instance.LoadAndCacheSharedAsset(effectB, LoadEffectFinish);
+                        AssetManager.Instance.LoadAndCacheSharedAsset(bundleName, LoadEffectFinish);
                     }
                 }
                 else

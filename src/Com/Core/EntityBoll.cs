@@ -98,10 +98,10 @@ namespace Com.Core
 
             if (rebornEffect)
             {
-                var xr = (rebornEffect.gameObject.GetComponent<SpriteRenderer>()) ;
-                if (xr)
+                var effectRenderer = rebornEffect.gameObject.GetComponent<SpriteRenderer>();
+                if (effectRenderer)
                 {                    
-                    xr.sortingOrder = headSpriteRenderer.sortingOrder + 2;
+                    effectRenderer.sortingOrder = headSpriteRenderer.sortingOrder + 2;
                 }
                 rebornEffect.transform.localScale = Vector3.one * scale * 3.8f;
             }
@@ -190,10 +190,10 @@ namespace Com.Core
                 }
                 if (rebornEffect)
                 {
-                    var xr = (rebornEffect.gameObject.GetComponent<SpriteRenderer>());
-                    if (xr)
+                    var effectRenderer = rebornEffect.gameObject.GetComponent<SpriteRenderer>();
+                    if (effectRenderer)
                     {                     
-                        xr.sortingOrder = headSpriteRenderer.sortingOrder + 2;
+                        effectRenderer.sortingOrder = headSpriteRenderer.sortingOrder + 2;
                     }                    
                 }
                 updateScale();

@@ -80,10 +80,10 @@ namespace Com.Data{
 
             TextAsset textAsset;
             if (AppStart.UseAssetbundle) {
-                int IterateBack = fileName.LastIndexOf('/');
-                string fileName2 = fileName.Substring((IterateBack + 1), fileName.Length - 1 - IterateBack);
+                int lastSlash = fileName.LastIndexOf('/');
+                string assetName = fileName.Substring(lastSlash + 1, fileName.Length - 1 - lastSlash);
 
-                textAsset = assetbundle.LoadAsset<TextAsset>(fileName2);
+                textAsset = assetbundle.LoadAsset<TextAsset>(assetName);
             } else {
                 textAsset = ResManager.Instance.Load(fileName) as TextAsset;
             }

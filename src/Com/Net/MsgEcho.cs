@@ -21,7 +21,7 @@ namespace Com.Net
         public static void Get_MsgEcho_UDP(INetData data) {
 
             MemoryStream stream = data.GetMemoryStream();
-            int second = NetUtils.ReadInt(stream);
+            int sentTime = NetUtils.ReadInt(stream);
 
             // Unix time in milliseconds, rounded to the nearest millisecond.
             long milisecond = (long)((DateTime.Now.ToUniversalTime() - JanFirst1970).TotalMilliseconds + .5);
@@ -29,11 +29,11 @@ namespace Com.Net
 
             // Only the low 28 bits are kept so the value fits a positive int; the send side uses
             // the same mask, so the difference is the round trip.
-            int currentSecond = (int)(milisecond & 0X0FFFFFFF);
+            int currentTime = (int)(milisecond & 0X0FFFFFFF);
 
             // Negative when the 28-bit counter wraps between send and receive, about every 74
             // hours.
-            int ping = currentSecond - second;
+            int ping = currentTime - sentTime;
 
 
             lock (_syncPingObj)
@@ -77,11 +77,11 @@ namespace Com.Net
         {
             long milisecond = (long)((DateTime.Now.ToUniversalTime() - JanFirst1970).TotalMilliseconds + .5);
 
-            int second = (int)(milisecond & 0X0FFFFFFF);
+            int sentTime = (int)(milisecond & 0X0FFFFFFF);
 
             MemoryStream stream = new MemoryStream();
 
-            NetUtils.WriteInt(stream, second);
+            NetUtils.WriteInt(stream, sentTime);
 
             NetUtils.SendUDP(stream, NetUDPDef.INNERMSG_ECHO);
         }

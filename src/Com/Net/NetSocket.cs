@@ -428,34 +428,34 @@ namespace Com.Net
 		/// </summary>
 		private void ConnectCallBack(System.IAsyncResult asyncresult)
 		{
-			NetSocket obj = asyncresult.AsyncState as NetSocket;
+			NetSocket socket = asyncresult.AsyncState as NetSocket;
 			try{
-				if(obj.tcpClient != null && obj.tcpClient.Client != null && obj.tcpClient.Client.Connected)
+				if(socket.tcpClient != null && socket.tcpClient.Client != null && socket.tcpClient.Client.Connected)
 				{
 					isStopSend = false;
-					obj.tcpClient.EndConnect(asyncresult);
-					obj.msgLen = 0;
+					socket.tcpClient.EndConnect(asyncresult);
+					socket.msgLen = 0;
 					// Anything queued before this connection belongs to the old link and is
 					// discarded.
 					lock(dataList){
 						dataList.Clear();	// 清空发送队列
 					}
-					obj.setNetStatus(NetStatus.LinkOk);
+					socket.setNetStatus(NetStatus.LinkOk);
 					// Still connecting until now, so the main thread's Update does not connect again.
-					obj.isConneting = false;
-					OutLog.Important("game start:connected to server "+obj.ip+","+status+",try num="+obj.tryConnectNum);
+					socket.isConneting = false;
+					OutLog.Important("game start:connected to server "+socket.ip+","+status+",try num="+socket.tryConnectNum);
                     EventDispatcher.TriggerEvent<bool>(NetEvent.NetLinkOk, isReconnect);
 					isReconnect = false;
-					obj.tryConnectNum = 0;
+					socket.tryConnectNum = 0;
 				}else{
-					obj.isConneting = false;
-					OutLog.Important("game start:connect to server "+obj.ip+" fail,try num="+obj.tryConnectNum);
-					obj.RetryConnect();
+					socket.isConneting = false;
+					OutLog.Important("game start:connect to server "+socket.ip+" fail,try num="+socket.tryConnectNum);
+					socket.RetryConnect();
 				}
 			}catch(Exception e){
-				obj.isConneting = false;
-				OutLog.Important("game start:connect to server "+obj.ip+" error,try num="+obj.tryConnectNum+",error="+e.Message);
-				obj.RetryConnect();
+				socket.isConneting = false;
+				OutLog.Important("game start:connect to server "+socket.ip+" error,try num="+socket.tryConnectNum+",error="+e.Message);
+				socket.RetryConnect();
 			}
 		}
 
@@ -655,7 +655,7 @@ namespace Com.Net
 					if (!IsConnectedUDP()) {
 						break;
 					}
-					byte[] udpData = (byte[])udpClient.Receive (ref iPEndPointUDP);
+					byte[] udpData = udpClient.Receive (ref iPEndPointUDP);
 					int readPos = 0;
 					int length = udpData.Length;
 					// A datagram can hold several packets, each 8 bytes of sequence and reserved
@@ -760,8 +760,8 @@ namespace Com.Net
 		/// <summary>
 		/// Counts shorter than 4 digits get an extra tab so the byte column lines up.
 		/// </summary>
-		private string getTab(String key){
-			if (key.Length < 4) {
+		private string getTab(String countText){
+			if (countText.Length < 4) {
 				return "\t\t";
 			} else {
 				return "\t";

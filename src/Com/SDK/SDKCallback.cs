@@ -20,13 +20,13 @@ namespace Com.SDK
         public void FnSdkInitSuccess(string msg) //成功
         {
             OutLog.Important("game start:sdk init complete");
-            string[] o = msg.Split('$');
+            string[] fields = msg.Split('$');
             SDKManager.isSdkInitFail = false;
-            SDKManager.fnPlatformId = int.Parse(o[0]);//分包渠道ID
-            SDKManager.fnPlatformTag = o[1];//分包渠道SDK常量
-            PhoneUtil.deviceID = o[2];//设备ID
-            PhoneUtil.phoneBrand = o[3];//手机厂商
-            PhoneUtil.phoneType = o[4];//手机型号
+            SDKManager.fnPlatformId = int.Parse(fields[0]);//分包渠道ID
+            SDKManager.fnPlatformTag = fields[1];//分包渠道SDK常量
+            PhoneUtil.deviceID = fields[2];//设备ID
+            PhoneUtil.phoneBrand = fields[3];//手机厂商
+            PhoneUtil.phoneType = fields[4];//手机型号
             Singleton<LoadingView>.Instance.isStopLoading = false;
             // Restores normal game speed once the SDK is ready.
             Time.timeScale = 1;
@@ -220,32 +220,32 @@ namespace Com.SDK
             OutLog.Important("ReceiveFuncSupport:" + text);
             string[] strs = text.Split('=');
             int type = int.Parse(strs[0]);
-            bool isS = strs[1] == "1";
+            bool isSupported = strs[1] == "1";
             switch(type)
             {
                 case 1:
-                    SDKConst.isSurportHideFloatBar = isS;
+                    SDKConst.isSurportHideFloatBar = isSupported;
                     break;
                 case 2:
-                    SDKConst.isSurportLogout = isS;
+                    SDKConst.isSurportLogout = isSupported;
                     break;
                 case 3:
-                    SDKConst.isSurportShowBBS = isS;
+                    SDKConst.isSurportShowBBS = isSupported;
                     break;
                 case 4:
-                    SDKConst.isSurportShowFloatBar = isS;
+                    SDKConst.isSurportShowFloatBar = isSupported;
                     break;
                 case 5:
-                    SDKConst.isSurportShowGameCenter = isS;
+                    SDKConst.isSurportShowGameCenter = isSupported;
                     break;
                 case 6:
-                    SDKConst.isSurportPlatformExitDialog = isS;
+                    SDKConst.isSurportPlatformExitDialog = isSupported;
                     break;
                 case 7:
-                    SDKConst.isSurportShowUserCenter = isS;
+                    SDKConst.isSurportShowUserCenter = isSupported;
                     break;
                 case 8:
-                    SDKConst.isSurportSwitchUser = isS;
+                    SDKConst.isSurportSwitchUser = isSupported;
                     break;
             }
         }
@@ -261,14 +261,14 @@ namespace Com.SDK
         {
             PhoneUtil.isInBackground = false;
             World.backTime = Time.realtimeSinceStartup;
-            float js = World.backTime - World.pauseTime;
-            OutLog.Important("ReceiveOnResume:time=" + CommonUtils.GetTimeForHMS((int)js));
-            if (js > 1800)
+            float backgroundSeconds = World.backTime - World.pauseTime;
+            OutLog.Important("ReceiveOnResume:time=" + CommonUtils.GetTimeForHMS((int)backgroundSeconds));
+            if (backgroundSeconds > 1800)
             {
                 World.socket.Close(false);
                 Singleton<LoginControl>.Instance.LoginAgain();
             }
-            else if (js > 300)
+            else if (backgroundSeconds > 300)
             {
                 EventDispatcher.TriggerEvent(NetEvent.NetTryReconnect);
             }
