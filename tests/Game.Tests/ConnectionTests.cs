@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 6: connection loss, heartbeat, quit, the phone's SDK callbacks and the logs, played at the console.
+    // Connection loss, heartbeat, quit, the phone's SDK callbacks and the logs, played at the console.
     public class ConnectionTests
     {
         const string Unstable = "网络连接不稳定，请检查网络情况";

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 4: the login through the account server and the game server, and entering the match, played at the console.
+    // The login through the account server and the game server, and entering the match, played at the console.
     // The balls are not UI: `show` ends with the game world (`world NAME "name board"`, unnamed objects counted by kind).
     public class LoginTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 5, first half: moving, splitting, spitting, growing, dying and game over, played at the console.
+    // Moving, splitting, spitting, growing, dying and game over, played at the console.
     // The balls are not UI; what the game shows of them is its debug overlay (MainView's LblFps, drawn while
     // World.isDebug, which the host turns on with GAME_DEBUG=1): 中心坐标 is the camera's centre from
     // MySelf.GetCameraView, 自己球数 the player's balls, 光点/孢子 live/pooled lights and spores, 积分 the weight.

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 5, second half: best, notice, settings, chat box and sound, played at the console.
+    // Best, notice, settings, chat box and sound, played at the console.
     public class SettingsTests
     {
         // The split and spore buttons as `show` prints them at their default size and alpha.

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 3: the start to the login screen, its server list, names, side views and what PlayerPrefs keep.
+    // The start to the login screen, its server list, names, side views and what PlayerPrefs keep.
     public class StartTests
     {
         /// <summary>The login view with its list, once the default server's login has gone through (1112 closed WaitingView).</summary>
