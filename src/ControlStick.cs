@@ -325,8 +325,6 @@ public class ControlStick : MonoBehaviour
 			
 			// Two perpendicular keys give the diagonal between them, at unit length.
 			if (direction.x != 0 && direction.y != 0) {
-				direction.x = (Mathf.Sqrt(2) / 2) * direction.x;
-				direction.y = (Mathf.Sqrt(2) / 2) * direction.y;
 				direction = direction.normalized;
 			}
             World.myself.UpdateStickFace(EntityUtils.GetEulerAngle(new Vector2(direction.x, -direction.y)));
